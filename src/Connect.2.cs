@@ -1,0 +1,908 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Data;
+using System.Runtime.InteropServices;
+using Microsoft.Win32;
+using Extensibility;
+using EnvDTE;
+using System.IO;
+using System.Collections;
+using System.Xml;
+
+
+namespace MyAddins
+{
+	/// <summary>Object that provides data access methods to the database.</summary>
+	public class Database
+	{
+		#region 成员声明
+		/// <summary>
+		/// Shared by GetAllTables and GetTableSchema, which set its connection string from
+		/// m_ConnectionString before each open, so a later ConnectionString change takes effect on
+		/// the next call.
+		/// </summary>
+		private System.Data.OleDb.OleDbConnection connection;//连接类
+		private string m_ConnectionString;//数据库连接字符串
+		#endregion
+		#region 构造函数
+        /// <summary>Initializes the data access object</summary>
+        public Database()
+        {
+			connection = new System.Data.OleDb.OleDbConnection();
+		}
+		/// <summary>构造函数</summary>
+        public Database(string connectionString) 
+		{
+			connection = new System.Data.OleDb.OleDbConnection();
+			m_ConnectionString = connectionString;
+        }
+		#endregion
+
+		#region 取得表架构信息
+		/// <summary>
+		/// 取得所有的表名
+		/// </summary>
+		/// <returns>返回一个包含所有表名的数据表</returns>
+		public DataTable GetAllTables(bool IsMessageBox)
+		{
+			// The schema rows are read over the shared connection and then closed again before the
+			// per-table key check opens its own connection through the adapter.
+			connection.ConnectionString = m_ConnectionString;
+			connection.Open();
+            // The restriction array follows catalog, schema, table name, table type; only the type
+            // is fixed, so every base table of every schema is returned and views are left out.
+            DataTable objSchemaTable = connection.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
+            connection.Close();
+
+			System.Data.OleDb.OleDbConnection OleDbCon = new System.Data.OleDb.OleDbConnection(m_ConnectionString);
+			System.Data.OleDb.OleDbCommand OleDbComm = new System.Data.OleDb.OleDbCommand();
+			System.Data.OleDb.OleDbDataAdapter OleDbAdapter = new System.Data.OleDb.OleDbDataAdapter();
+			OleDbComm.Connection =OleDbCon;
+			 
+			//过滤掉没有主键的表
+			for(int i=0;i<objSchemaTable.Rows.Count;i++)
+			{
+				// Doubling any closing bracket keeps a name such as "a]b" inside the brackets as
+				// "[a]]b]", and "WHERE 1=-1" matches no row, so only the column layout is fetched.
+				OleDbComm.CommandText = @"SELECT * FROM [" + objSchemaTable.Rows[i]["TABLE_NAME"].ToString().Replace("]", "]]") + "] WHERE 1=-1";
+				OleDbAdapter.SelectCommand = OleDbComm;
+				DataTable table = new DataTable();
+				// SchemaType.Source takes the key from the database itself; without a declared
+				// primary key PrimaryKey comes back as an empty array.
+				OleDbAdapter.FillSchema( table, SchemaType.Source);
+
+                DataColumn[] keys = table.PrimaryKey;
+				if(keys.Length==0)
+				{
+					if(IsMessageBox)
+					{
+						MessageBox.Show(objSchemaTable.Rows[i]["TABLE_NAME"].ToString() + "表没有设置主键,无法自动生成","错误提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+					}
+					// Removing the row shifts the next one into index i, so i is stepped back to
+					// test that row too; without it every table right after a skipped one would
+					// escape the check.
+					objSchemaTable.Rows.RemoveAt(i);
+					i--;
+				}
+			}
+			return objSchemaTable;
+		}
+		/// <summary>
+		/// 取得所有的表名
+		/// </summary>
+		/// <returns>返回一个包含所有表名的数据表</returns>
+		public DataTable GetAllTables()
+		{
+			// The quiet overload: tables without a key are dropped with no message box.
+			return GetAllTables(false);
+		}
+        /// <summary>
+        /// 取得指定数据库中的所有表结构信息
+        /// </summary>
+        public DataSet GetDatabaseSchema(ref ListView listView)
+        {
+            DataSet schemaDataSet = new DataSet();
+			System.Data.OleDb.OleDbConnection OleDbCon = new System.Data.OleDb.OleDbConnection(m_ConnectionString);
+			System.Data.OleDb.OleDbCommand OleDbComm = new System.Data.OleDb.OleDbCommand();
+			System.Data.OleDb.OleDbDataAdapter OleDbAdapter = new System.Data.OleDb.OleDbDataAdapter();
+			OleDbComm.Connection =OleDbCon;
+
+			// The message box is on here, so the user sees each table left out for lack of a
+			// primary key.
+			DataTable objSchemaTable = GetAllTables(true);
+			for(int i=0;i<objSchemaTable.Rows.Count;i++)
+			{
+				try
+				{
+					OleDbComm.CommandText = @"SELECT * FROM [" + objSchemaTable.Rows[i]["TABLE_NAME"].ToString().Replace("]", "]]") + "] WHERE 1=-1";
+					OleDbAdapter.SelectCommand = OleDbComm;
+					
+					DataTable table = new DataTable(objSchemaTable.Rows[i]["TABLE_NAME"].ToString());
+					//给每个表设置ClassName属性
+					table.ExtendedProperties["ClassName"] = table.TableName + "Entity";
+					table.ExtendedProperties["Comments"] = "该类的摘要说明";	
+					OleDbAdapter.FillSchema( table, SchemaType.Source);
+					// DataSet table names must be unique, so two schema rows with the same
+					// TABLE_NAME would make Add throw.
+					schemaDataSet.Tables.Add(table);
+				
+					foreach(System.Data.DataColumn column in table.PrimaryKey)
+					{
+						// Marks key columns so later code can tell them apart from plain columns
+						// by the "Key" property.
+						column.ExtendedProperties.Add("Key","primary");
+                    }
+				}
+				catch(Exception ex)
+				{
+					throw ex;
+				}
+			}			
+			return schemaDataSet;
+		}
+		/// <summary>
+		/// 取得表的架构信息
+		/// </summary>
+		public DataTable GetTableSchema(string tableName)
+		{
+			// The restriction array is catalog, schema, table, column; only the table is fixed, so
+			// every column of that table comes back, one row each, in any schema holding that
+			// name.
+			connection.ConnectionString = m_ConnectionString;
+			connection.Open();
+            DataTable objSchemaTable = connection.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Columns, new object[] { null, null, tableName, null });
+			connection.Close();
+
+			return objSchemaTable;
+		}
+		#endregion
+
+		#region 属性
+		/// <summary>
+		/// 得到数据库的连接字符串
+		/// </summary>
+		public string ConnectionString
+		{
+			get{return m_ConnectionString;}
+			set{m_ConnectionString=value;}
+		}
+		#endregion
+	}
+	/// <summary>
+	/// 执行存储过程的类
+	/// </summary>
+	public class ExecSP
+	{
+		string sp = string.Empty;
+
+		public ExecSP()
+		{			
+		}
+		/// <summary>
+		/// Returns the piece it was given, not the joined text.
+		/// </summary>
+		public string AddSP(string sp)
+		{
+			if(this.sp==string.Empty)
+			{
+				this.sp = sp;				
+			}
+			else
+			{
+				// Pieces are joined with CRLF; example: "A" then "B" gives "A\r\nB".
+				this.sp = this.sp + "\r\n" + sp;				
+			}
+			return sp;			
+		}
+		public void Clear()
+		{
+			sp = string.Empty;
+		}
+		public void Exec()
+		{	
+			try
+			{
+				// A new OLE DB connection is opened for each run with the connection string taken
+				// from the shared settings at that moment.
+				using(System.Data.OleDb.OleDbConnection connection = new System.Data.OleDb.OleDbConnection(Connect.setting.DBSrc))
+				{
+					using(System.Data.OleDb.OleDbCommand commandSource = new System.Data.OleDb.OleDbCommand(sp, connection))
+					{
+						commandSource.CommandType = CommandType.Text;
+						
+						connection.Open();				
+						commandSource.ExecuteNonQuery();
+						connection.Close();
+					}
+				}
+				// The buffer is cleared only after a successful run; on an error the text is kept,
+				// so the next Exec sends it again.
+				Clear();
+			}
+			catch(Exception ex)
+			{
+				// Errors are shown to the user and not thrown, so callers cannot tell success from
+				// failure.
+				MessageBox.Show("自动更新存储过程发生异常,错误原因:" + ex.Message);
+			}
+		}
+	}
+	/// <summary>
+	/// 设置对象
+	/// </summary>
+	public class Setting
+	{
+		#region Private Members
+		private System.Collections.ArrayList usingNameSpaces = new ArrayList(new string[] { "System","System.Collections","System.Data"});
+		public string EntityNameSpace = "Business.Entity";
+		public string EntityActionNameSpace = "Business.EntityAction";
+		public string DBProviderNameSpace = "Business.DataProvider";
+		public string DBActionNameSpace = "DataAccess.DataAction";
+
+		private string language = string.Empty;
+		private string project = string.Empty;
+		private string _struct = string.Empty;
+		private string dbType = string.Empty;
+		private string dbsrc = string.Empty;
+		/// <summary>
+		/// Six flags each, all true by default; nothing here fixes what each position means.
+		/// </summary>
+		private bool[] bfile= {true,true,true,true,true,true};
+		private bool[] baction= {true,true,true,true,true,true};
+		#endregion
+
+		/// <summary>
+		/// 构造函数
+		/// </summary>
+		public Setting()
+		{
+
+		}
+
+		#region Properties
+		/// <summary>
+		/// 取出要命名空间要导入的命名空间
+		/// </summary>
+		public ArrayList UsingNameSpaces
+		{
+			get
+			{
+				// This is the same list object as the field, not a copy, so the Add calls below
+				// change the stored list and every caller sees them.
+				System.Collections.ArrayList returlNameSpace = usingNameSpaces;
+				if (Struct == "ORM 架构")
+				{
+					bool flag = true;
+					// The search keeps the list free of duplicates, so repeated reads add the
+					// namespace only once.
+					foreach (string item in returlNameSpace)
+					{
+						if (item == "PersistenceLayer")
+						{
+							flag = false;
+						}
+					}
+					if (flag)
+					{
+						returlNameSpace.Add("PersistenceLayer");
+					}
+				}
+				else if (Struct == "三层架构")
+				{
+
+					bool flag = true;
+					foreach (string item in returlNameSpace)
+					{
+						if (item == "System.Data.SqlClient")
+						{
+							flag = false;
+							break;
+						}
+					}
+					if (flag)
+					{
+						returlNameSpace.Add("System.Data.SqlClient");
+					}
+				}
+				return returlNameSpace;
+			}
+			set { usingNameSpaces = value; }
+		}
+
+		/// <summary>
+		/// 取出该项目所选的语言
+		/// </summary>
+		public string Language
+		{
+			get { return language; }
+			set { language = value; }
+		}
+
+		/// <summary>
+		/// 取出该项目的名字
+		/// </summary>
+		public string Project
+		{
+			get { return project; }
+			set { project = value; }
+		}
+
+		/// <summary>
+		/// 取出项目所采用的架构
+		/// </summary>
+		public string Struct
+		{
+			get { return _struct; }
+			set { _struct = value; }
+		}
+
+		/// <summary>
+		/// 取出项目所用的数据库的类型
+		/// </summary>
+		public string DBType
+		{
+			get { return dbType; }
+			set { dbType = value; }
+		}
+
+		/// <summary>
+		/// 取出项目所用数据库的连接字符串
+		/// </summary>
+		public string DBSrc
+		{
+			get { return dbsrc; }
+			set { dbsrc = value; }
+		}
+
+		/// <summary>
+		/// 取出模块生成了哪些文件
+		/// </summary>
+		public bool[] BFile
+		{
+			get { return bfile; }
+			set { bfile = value; }
+		}
+
+		/// <summary>
+		/// 方法名称生成的方法名称
+		/// </summary>
+		public bool[] BAction
+		{
+			get { return baction; }
+			set { baction = value; }
+		}
+		#endregion
+
+		/// <summary>
+		/// Any value other than the two known names, including an empty string, gives UnError.
+		/// </summary>
+		public static Enums.DBType DBTypeToEnum(string dbType)
+		{
+			if (dbType == "MsSqlServer")
+			{
+				return Enums.DBType.SqlServer;
+			}
+			else if (dbType == "MsAccess")
+			{
+				return Enums.DBType.Access;
+			}
+			return Enums.DBType.UnError;
+		}
+
+		/// <summary>
+		/// Only "C#.Net" and "VB.Net" are recognised; anything else gives UnError.
+		/// </summary>
+		public static Enums.CodeProviderEnum LanguageToEnum(string languageType)
+		{
+			if (languageType == "C#.Net")
+			{
+				return Enums.CodeProviderEnum.CSharp;
+			}
+			else if (languageType == "VB.Net")
+			{
+				return Enums.CodeProviderEnum.VB;
+			}
+			return Enums.CodeProviderEnum.UnError;
+		}
+
+		/// <summary>
+		/// 检查该项目是否已经设置过
+		/// </summary>
+		public bool checkSetting()
+		{
+			if (Language == string.Empty)
+				return false;
+			if (Project == string.Empty)
+				return false;
+			if (Struct == string.Empty)
+				return false;
+			if (DBType == string.Empty)
+				return false;
+			if (DBSrc == string.Empty)
+				return false;
+			return true;
+		}
+
+		/// <summary>
+		/// 取得项目
+		/// </summary>
+		public static EnvDTE.Project GetProject(EnvDTE.Projects projects, string projectName)
+		{
+			EnvDTE.Project currentProject = null;
+			foreach (EnvDTE.Project project in projects)
+			{
+				// Only projects with a non-null Collection are matched by name; the first match
+				// wins and null is returned if there is none.
+				if (project.Collection != null)
+				{
+					if (project.Name == projectName)
+					{
+						currentProject = project;
+						break;
+					}
+				}
+			}
+			return currentProject;
+		}
+
+		/// <summary>
+		/// 根据语言类型取得项目集合
+		/// </summary>
+		public static EnvDTE.Projects GetProjects(EnvDTE._DTE dte, string Language)
+		{
+			if (Language == "C#.Net")
+			{
+				return (EnvDTE.Projects)dte.GetObject("CSharpProjects");
+			}
+			else if (Language == "VB.Net")
+			{
+				return (EnvDTE.Projects)dte.GetObject("VBProjects");
+
+			}
+			else
+			{
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// 保存该模块的配置信息
+		/// </summary>
+		public static bool saveSetting(Project project, Setting setting)
+		{
+
+			string projectPath = Setting.GetFileDirPath(project.FullName);
+			#region  生成该项目的的配置环境信息到项目所在目录,以便"配置信息"对话框的调用
+			// FileMode.Create empties an existing file at once, before the template below is
+			// loaded.
+			TextWriter textWriter = new StreamWriter(new FileStream(projectPath + "MyCodeTools.Config", FileMode.Create));
+			//获取程序运行目录
+			string path = System.Reflection.Assembly.GetExecutingAssembly().Location;
+			string configPath = Setting.GetFileDirPath(path);
+
+			//读取XML文件
+			System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
+			// With no resolver, external DTDs and entities in the file are not fetched while
+			// loading.
+			xmlDoc.XmlResolver = null;
+			// The template MyCodeTools.Config in the add-in folder must exist and have a root
+			// element; ConfigInfo is added under it and the result is written to the project
+			// folder. This Load is outside the try, so a missing template throws to the caller.
+			xmlDoc.Load(configPath + "MyCodeTools.Config");
+			try
+			{
+				System.Xml.XmlElement xmlElem = xmlDoc.CreateElement("ConfigInfo");
+				System.Xml.XmlElement xmlLanguage = xmlDoc.CreateElement("Language");
+				xmlLanguage.InnerText = setting.Language;
+				xmlElem.AppendChild(xmlLanguage);
+				System.Xml.XmlElement xmlProject = xmlDoc.CreateElement("Project");
+				xmlProject.InnerText = setting.Project;
+				xmlElem.AppendChild(xmlProject);
+				System.Xml.XmlElement xmlStruct = xmlDoc.CreateElement("Struct");
+				xmlStruct.InnerText = setting.Struct;
+				xmlElem.AppendChild(xmlStruct);
+				System.Xml.XmlElement xmlDBType = xmlDoc.CreateElement("DBType");
+				xmlDBType.InnerText = setting.DBType;
+				xmlElem.AppendChild(xmlDBType);
+				System.Xml.XmlElement xmlDBSrc = xmlDoc.CreateElement("DBSrc");
+				xmlDBSrc.InnerText = setting.DBSrc;
+				xmlElem.AppendChild(xmlDBSrc);
+
+				xmlDoc.DocumentElement.AppendChild(xmlElem);
+				xmlDoc.Save(textWriter);
+
+			}
+			catch (System.Exception ex)
+			{
+				System.Windows.Forms.MessageBox.Show("保存配置文件出错:" + ex.Message, "错误提示", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+				return false;
+			}
+			finally
+			{
+				// The writer is closed on every path, including the failure that returns false.
+				textWriter.Close();
+			}
+			#endregion
+
+			return true;
+		}
+
+		public static Setting getSetting(Project project)
+		{
+			string projectPath = Setting.GetFileDirPath(project.FullName);
+			if (!File.Exists(projectPath + "MyCodeTools.Config"))
+				return new Setting();
+			TextReader textReader = new StreamReader(new FileStream(projectPath + "MyCodeTools.Config", FileMode.Open));
+			System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
+			xmlDoc.XmlResolver = null;
+
+			Setting setting = new Setting();
+			try
+			{
+				xmlDoc.Load(textReader);
+				foreach (XmlNode xmlNode in xmlDoc.DocumentElement.ChildNodes)
+				{
+					// Every ConfigInfo element is read in order, so a later one overwrites values
+					// from an earlier one; unknown child names are ignored.
+					if (xmlNode.Name == "ConfigInfo")
+					{
+						foreach (XmlNode configNode in xmlNode.ChildNodes)
+						{
+							if (configNode.Name == "Language")
+							{
+								setting.Language = configNode.InnerText;
+							}
+							if (configNode.Name == "Project")
+							{
+								setting.Project = configNode.InnerText;
+							}
+
+							if (configNode.Name == "Struct")
+							{
+								setting.Struct = configNode.InnerText;
+							}
+							if (configNode.Name == "DBType")
+							{
+								setting.DBType = configNode.InnerText;
+							}
+							if (configNode.Name == "DBSrc")
+							{
+								setting.DBSrc = configNode.InnerText;
+							}
+						}
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				System.Windows.Forms.MessageBox.Show("读取配置文件出错:" + ex.Message, "错误提示", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+				// A file that cannot be parsed gives blank settings, not a partial result.
+				return new Setting();
+			}
+			finally
+			{
+				textReader.Close();
+			}
+			return setting;
+		}
+		/// <summary>
+		/// 取得当前文件目录字符串(含"\")
+		/// </summary>
+		public static string GetFileDirPath(string filePath)
+		{
+			string dirPath = Path.GetDirectoryName(filePath);
+			if (!dirPath.EndsWith(@"\"))
+			{
+				dirPath += @"\";
+			}
+			return dirPath;
+		}
+
+		/// <summary>
+		/// 根据DataTable的数据类型，得到相应的SqlDBType中的类型
+		/// 注意：Sql Server中的timstamp，uniqueidentifier类型的MaxLength上限为8   Sql Server中的text，image类型的上限均为16
+		/// </summary>
+		/// <param name="column">DataColumn对象</param>
+		/// <param name="peer">是否采用类型 true表示SQlDBType类 false表示SqlDbType枚举 如果为false 需要写SqlDbType.</param>
+		public static string GetSqlDbType(System.Data.DataColumn column, bool peer)
+		{
+			Hashtable hashtable = new Hashtable(26);
+			hashtable.Add("System.Boolean", 0);
+			hashtable.Add("System.Byte[]", 1);
+			hashtable.Add("System.Byte", 2);
+			hashtable.Add("System.DateTime", 3);
+			hashtable.Add("System.Decimal", 4);
+			hashtable.Add("System.Double", 5);
+			hashtable.Add("System.Guid", 6);
+			hashtable.Add("System.Int16", 7);
+			hashtable.Add("System.Int32", 8);
+			hashtable.Add("System.Int64", 9);
+			hashtable.Add("System.Object", 10);
+			hashtable.Add("System.Single", 11);
+			hashtable.Add("System.String", 12);
+			// Types not in the table, such as System.Char or System.TimeSpan, give -1 and fall
+			// through to "**".
+			switch (hashtable[column.DataType.ToString()] as int? ?? -1)
+			{
+				case 0:
+					// MaxLength is -1 when no length is known; then the bare type name is
+					// returned.
+					if (column.MaxLength != -1)
+					{
+						if (peer)
+							return "SqlDbType.Bit," + column.MaxLength;
+						else
+							return "Bit(" + column.MaxLength + ")";
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.Bit";
+						else
+							return "Bit";
+					}
+				case 1:
+					if (column.MaxLength != -1)
+					{
+						if (peer)
+							return "SqlDbType.Binary," + column.MaxLength;
+						else
+							return "Binary(" + column.MaxLength + ")";
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.Binary";
+						else
+							return "Binary";
+					}
+				case 2:
+					if (column.MaxLength != -1)
+					{
+						if (peer)
+							return "SqlDbType.TinyInt," + column.MaxLength;
+						else
+							return "TinyInt(" + column.MaxLength + ")";
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.TinyInt";
+						else
+							return "TinyInt";
+					}
+				case 3:
+					if (column.MaxLength != -1)
+					{
+						if (peer)
+							return "SqlDbType.DateTime," + column.MaxLength;
+						else
+							return "DateTime(" + column.MaxLength + ")";
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.DateTime";
+						else
+							return "DateTime";
+					}
+				case 4:
+					if (column.MaxLength != -1)
+					{
+						if (peer)
+							return "SqlDbType.Decimal," + column.MaxLength;
+						else
+							return "Decimal(" + column.MaxLength + ")";
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.Decimal";
+						else
+							return "Decimal";
+					}
+				case 5:
+					if (column.MaxLength != -1)
+					{
+						if (peer)
+							return "SqlDbType.Float," + column.MaxLength;
+						else
+							return "Float(" + column.MaxLength + ")";
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.Float";
+						else
+							return "Float";
+					}
+				case 6:
+					if (column.MaxLength != -1)
+					{
+						if (peer)
+							return "SqlDbType.UniqueIdentifier," + column.MaxLength;
+						else
+							return "UniqueIdentifier(" + column.MaxLength + ")";
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.UniqueIdentifier";
+						else
+							return "UniqueIdentifier";
+					}
+				case 7:
+					if (column.MaxLength != -1)
+					{
+						if (peer)
+							return "SqlDbType.SmallInt," + column.MaxLength;
+						else
+							return "SmallInt(" + column.MaxLength + ")";
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.SmallInt";
+						else
+							return "SmallInt";
+					}
+				case 8:
+					if (column.MaxLength != -1)
+					{
+						if (peer)
+							return "SqlDbType.Int," + column.MaxLength;
+						else
+							return "Int(" + column.MaxLength + ")";
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.Int";
+						else
+							return "Int";
+					}
+				case 9:
+					if (column.MaxLength != -1)
+					{
+						if (peer)
+							return "SqlDbType.BigInt," + column.MaxLength;
+						else
+							return "BigInt(" + column.MaxLength + ")";
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.BigInt";
+						else
+							return "BigInt";
+					}
+				case 10:
+					if (column.MaxLength != -1)
+					{
+						if (peer)
+							return "SqlDbType.Variant," + column.MaxLength;
+						else
+							return "Variant(" + column.MaxLength + ")";
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.Variant";
+						else
+							return "Variant";
+					}
+				case 11:
+					if (column.MaxLength != -1)
+					{
+						if (peer)
+							return "SqlDbType.Real," + column.MaxLength;
+						else
+							return "Real(" + column.MaxLength + ")";
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.Real";
+						else
+							return "Real";
+					}
+				case 12:
+					if (column.MaxLength != -1)
+					{
+						// Strings longer than 2000 characters become NText with no length;
+						// example: MaxLength 4000 gives "NText", 50 gives "NVarChar(50)".
+						if (column.MaxLength > 2000)
+						{
+							if (peer)
+								return "SqlDbType.NText";
+							else
+								return "NText";
+						}
+						else
+						{
+							if (peer)
+								return "SqlDbType.NVarChar," + column.MaxLength;
+							else
+								return "NVarChar(" + column.MaxLength + ")";
+						}
+					}
+					else
+					{
+						if (peer)
+							return "SqlDbType.NVarChar";
+						else
+							return "NVarChar";
+					}
+			}
+
+			return "**";
+		}
+
+		/// <summary>
+		/// 取得是否欢迎画面
+		/// </summary>
+		public static bool GetIsShowWelcome()
+		{
+			//判断注册表中是否存在
+			Microsoft.Win32.RegistryKey hkml = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\MyCodeTools");
+			// Without the key the welcome screen is off.
+			if (hkml == null)
+			{
+				return false;
+			}
+			if (hkml.GetValue("ShowWelcomeForm") != null)
+			{
+				string IsShow = hkml.GetValue("ShowWelcomeForm").ToString();
+				// Any stored value except "0" counts as showing the screen.
+				if (IsShow != "0")
+				{
+					return true;
+				}
+				else
+				{
+					return false;
+				}
+			}
+			else
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// 设置是否显示欢迎画面
+		/// </summary>
+		/// <param name="isShow"></param>
+		public static void SetIsShowWelcome(bool isShow)
+		{
+			//判断注册表中是否存在
+			Microsoft.Win32.RegistryKey hkml = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\MyCodeTools", true);
+			// Only an existing ShowWelcomeForm value is changed; the key and the value are never
+			// created here.
+			if (hkml != null && hkml.GetValue("ShowWelcomeForm") != null)
+			{
+				if (isShow)
+				{
+					hkml.SetValue("ShowWelcomeForm", "1");
+				}
+				else
+				{
+					hkml.SetValue("ShowWelcomeForm", "0");
+				}
+			}
+		}
+
+		/// <summary>
+		/// 取得插件的目录
+		/// </summary>
+		/// <returns>返回插件的目录</returns>
+		public static string GetAssemblyPath()
+		{
+			//获取程序运行目录
+			string path = System.Reflection.Assembly.GetExecutingAssembly().Location;
+			string assemblyDir = Setting.GetFileDirPath(path);
+			return assemblyDir;
+		}
+	}
+}
