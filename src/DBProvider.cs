@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Reflection;
 using System.CodeDom;
+using CodeNamespace = System.CodeDom.CodeNamespace;
 using System.CodeDom.Compiler;
 using EnvDTE;
 using Microsoft.CSharp;

@@ -1,5 +1,6 @@
 using System;
 using System.CodeDom;
+using CodeNamespace = System.CodeDom.CodeNamespace;
 using System.CodeDom.Compiler;
 using System.IO;
 using Microsoft.CSharp;

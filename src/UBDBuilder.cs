@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using System.CodeDom;
+using CodeNamespace = System.CodeDom.CodeNamespace;
 using System.CodeDom.Compiler;
 using System.IO;
 using EnvDTE;
