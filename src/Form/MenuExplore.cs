@@ -317,9 +317,9 @@ namespace MyAddins.Form
 					return;
 				}
 				bool vb=setting.Language=="VB.Net";
+				Connect.execSqlCS.Show();
 				Connect.execSqlCS.richTextBox1.Text=code;
 				SyntaxColor.Colour(Connect.execSqlCS.richTextBox1,vb?SyntaxColor.VBKeywords:SyntaxColor.CSharpKeywords,vb);
-				Connect.execSqlCS.Show();
 			}
 			catch(Exception ex)
 			{

@@ -76,7 +76,7 @@ namespace MyAddins.Form
 			this.label1.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
 			this.label1.Location = new System.Drawing.Point(8, 128);
 			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(584, 16);
+			this.label1.Size = new System.Drawing.Size(584, 32);
 			// 
 			// panel1
 			// 
@@ -85,7 +85,7 @@ namespace MyAddins.Form
 			this.panel1.Controls.Add(this.richTextBox1);
 			this.panel1.Dock = System.Windows.Forms.DockStyle.Top;
 			this.panel1.Name = "panel1";
-			this.panel1.Size = new System.Drawing.Size(600, 152);
+			this.panel1.Size = new System.Drawing.Size(600, 164);
 			// 
 			// dataGridView1
 			// 
