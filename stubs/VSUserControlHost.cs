@@ -23,13 +23,20 @@ namespace VSUserControlHostLib
 
 		public object HostUserControl(string assemblyPath, string className)
 		{
-			// The assembly that asks is usually loaded already; a second copy would give types
-			// that the caller cannot cast to.
-			Assembly assembly = Array.Find(AppDomain.CurrentDomain.GetAssemblies(), a => !a.IsDynamic && a.Location == assemblyPath) ?? Assembly.LoadFrom(assemblyPath);
+			Assembly assembly = Load(assemblyPath);
 			Control control = (Control)assembly.CreateInstance(className, false);
 			control.Dock = DockStyle.Fill;
 			host.Controls.Add(control);
 			return control;
+		}
+
+		/// <summary>
+		/// The assembly is usually loaded already; a second copy would give types that its callers
+		/// cannot cast to.
+		/// </summary>
+		public static Assembly Load(string assemblyPath)
+		{
+			return Array.Find(AppDomain.CurrentDomain.GetAssemblies(), a => !a.IsDynamic && a.Location == assemblyPath) ?? Assembly.LoadFrom(assemblyPath);
 		}
 	}
 }

@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using EnvDTE;
 using Extensibility;
@@ -63,8 +62,7 @@ namespace VSHost
 		/// <summary>Creates MyAddins.Connect from the add-in assembly and starts it as Visual Studio does at startup.</summary>
 		public IDTExtensibility2 Load(string addInAssembly)
 		{
-			Assembly assembly = Array.Find(AppDomain.CurrentDomain.GetAssemblies(), a => !a.IsDynamic && a.Location == addInAssembly) ?? Assembly.LoadFrom(addInAssembly);
-			Connect = (IDTExtensibility2)assembly.CreateInstance("MyAddins.Connect");
+			Connect = (IDTExtensibility2)VSUserControlHostLib.VSUserControlHostCtl.Load(addInAssembly).CreateInstance("MyAddins.Connect");
 			AddInObject = new AddInObject { ProgID = "MyAddins.Connect", Object = Connect };
 			AddIn = InteropProxy.For<AddIn>(AddInObject);
 			Connect.OnConnection(Dte, ext_ConnectMode.ext_cm_Startup, AddIn, ref custom);
