@@ -76,17 +76,14 @@ namespace System.Data.OleDb
 		public DataTable GetOleDbSchemaTable(Guid schema, object[] restrictions)
 		{
 			string tableName = Restriction(restrictions, 2);
-			DataTable tables = new DataTable("Tables");
-			tables.Columns.Add("TABLE_CATALOG");
-			tables.Columns.Add("TABLE_SCHEMA");
-			tables.Columns.Add("TABLE_NAME");
-			tables.Columns.Add("TABLE_TYPE");
+			string tableType = schema == OleDbSchemaGuid.Tables ? Restriction(restrictions, 3) : null;
+			DataTable tables = Rowset("Tables", "TABLE_TYPE");
 			using (SqliteCommand command = new SqliteCommand("SELECT name, upper(type) FROM sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%' ORDER BY name", Inner))
 			using (SqliteDataReader reader = command.ExecuteReader())
 			{
 				while (reader.Read())
 				{
-					if ((tableName == null || tableName == reader.GetString(0)) && (Restriction(restrictions, 3) ?? reader.GetString(1)) == reader.GetString(1))
+					if ((tableName == null || tableName == reader.GetString(0)) && (tableType == null || tableType == reader.GetString(1)))
 						tables.Rows.Add(null, null, reader.GetString(0), reader.GetString(1));
 				}
 			}
@@ -96,11 +93,7 @@ namespace System.Data.OleDb
 				throw new OleDbException("不支持的架构: " + schema, null);
 
 			string columnName = Restriction(restrictions, 3);
-			DataTable columns = new DataTable("Columns");
-			columns.Columns.Add("TABLE_CATALOG");
-			columns.Columns.Add("TABLE_SCHEMA");
-			columns.Columns.Add("TABLE_NAME");
-			columns.Columns.Add("COLUMN_NAME");
+			DataTable columns = Rowset("Columns", "COLUMN_NAME");
 			foreach (DataRow table in tables.Rows)
 			{
 				using (SqliteCommand command = new SqliteCommand("SELECT name FROM pragma_table_info(@table) ORDER BY cid", Inner))
@@ -117,6 +110,14 @@ namespace System.Data.OleDb
 				}
 			}
 			return columns;
+		}
+
+		private static DataTable Rowset(string name, string lastColumn)
+		{
+			DataTable rowset = new DataTable(name);
+			foreach (string column in new[] { "TABLE_CATALOG", "TABLE_SCHEMA", "TABLE_NAME", lastColumn })
+				rowset.Columns.Add(column);
+			return rowset;
 		}
 
 		private static string Restriction(object[] restrictions, int index)

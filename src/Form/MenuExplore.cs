@@ -212,12 +212,12 @@ namespace MyAddins.Form
 
 		private void comboBox1_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			setting.Language=comboBox1.SelectedItem.ToString();
+			if(comboBox1.SelectedItem!=null)setting.Language=comboBox1.SelectedItem.ToString();
 		}
 
 		private void comboBox2_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			setting.Struct=comboBox2.SelectedItem.ToString();
+			if(comboBox2.SelectedItem!=null)setting.Struct=comboBox2.SelectedItem.ToString();
 		}
 
 		/// <summary>

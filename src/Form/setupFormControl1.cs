@@ -157,6 +157,7 @@ namespace MyAddins.Form
 		private void comboBox1_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			this.comboBox2.Items.Clear();
+			if(this.comboBox1.SelectedItem==null)return;
 			EnvDTE.Projects projects=Setting.GetProjects(Connect.applicationObject,this.comboBox1.SelectedItem.ToString());
 			if(projects==null)return;
 			foreach(EnvDTE.Project project in projects)
