@@ -128,8 +128,6 @@ namespace System.Data.OleDb
 
 	public sealed class OleDbCommand : IDisposable
 	{
-		private OleDbConnection connection;
-
 		public OleDbCommand()
 		{
 		}
@@ -144,15 +142,11 @@ namespace System.Data.OleDb
 
 		public CommandType CommandType { get; set; } = CommandType.Text;
 
-		public OleDbConnection Connection
-		{
-			get { return connection; }
-			set { connection = value; }
-		}
+		public OleDbConnection Connection { get; set; }
 
 		internal SqliteCommand Build()
 		{
-			return new SqliteCommand(CommandText, connection.Inner) { CommandType = CommandType };
+			return new SqliteCommand(CommandText, Connection.Inner) { CommandType = CommandType };
 		}
 
 		public int ExecuteNonQuery()

@@ -269,8 +269,6 @@ namespace VSHost
 			this.projects = projects;
 		}
 
-		public int Count => projects.Length;
-
 		public IEnumerator GetEnumerator() => projects.GetEnumerator();
 	}
 
