@@ -1,6 +1,7 @@
 // The stand-in Visual Studio's start: VSHost.exe <MyAddins.dll> <project file (.csproj or .vbproj)>.
 using System;
 using System.IO;
+using Microsoft.Win32;
 using System.Windows.Forms;
 
 namespace VSHost
@@ -14,6 +15,14 @@ namespace VSHost
 			{
 				Console.Error.WriteLine("usage: VSHost.exe <MyAddins.dll> <project file>");
 				return 2;
+			}
+			// As the add-in's setup did: the welcome screen is on until the user turns it off.
+			using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\MyCodeTools"))
+			{
+				if (key.GetValue("ShowWelcomeForm") == null)
+				{
+					key.SetValue("ShowWelcomeForm", "1");
+				}
 			}
 			Application.EnableVisualStyles();
 			VisualStudio vs = new VisualStudio(args[1]);
