@@ -82,10 +82,16 @@ namespace MyAddins
                 string targetFile = filepath + "DataProvider" + strSourceFileExtension;
                 // FileMode.Create overwrites an existing file of the same name.
                 TextWriter Writer = new StreamWriter(new FileStream(targetFile, FileMode.Create));
-                GenerateCodeFor(Writer, dataSet, setting.DBProviderNameSpace, setting.UsingNameSpaces, cpe);
                 // The writer is closed before the file is added, so the project gets the fully
-                // flushed file.
-                Writer.Close();
+                // flushed file; it is closed as well when generation throws.
+                try
+                {
+                    GenerateCodeFor(Writer, dataSet, setting.DBProviderNameSpace, setting.UsingNameSpaces, cpe);
+                }
+                finally
+                {
+                    Writer.Close();
+                }
                 project.ProjectItems.AddFromFile(targetFile);
             }
 
@@ -94,8 +100,14 @@ namespace MyAddins
             {
                 string targetFile = filepath + "SqlDataProvider" + strSourceFileExtension;
                 TextWriter Writer = new StreamWriter(new FileStream(targetFile, FileMode.Create));
-                GenerateActionCodeFor(Writer, dataSet, setting.DBActionNameSpace, setting.UsingNameSpaces, cpe);
-                Writer.Close();
+                try
+                {
+                    GenerateActionCodeFor(Writer, dataSet, setting.DBActionNameSpace, setting.UsingNameSpaces, cpe);
+                }
+                finally
+                {
+                    Writer.Close();
+                }
                 project.ProjectItems.AddFromFile(targetFile);
             }
 
@@ -104,18 +116,19 @@ namespace MyAddins
         public string getclass(DataSet dataSet, Setting setting)
         {
             StringWriter Writer = new StringWriter();
-            // This output is placed in EntityNameSpace, while WriteCode places the same class in
-            // DBProviderNameSpace.
-            this.GenerateCodeFor(Writer, dataSet, setting.EntityNameSpace, setting.UsingNameSpaces, Setting.LanguageToEnum(setting.Language));
+            // The passed setting becomes the instance's own, and the class is placed in
+            // DBProviderNameSpace, as WriteCode does.
+            this.setting = setting;
+            this.GenerateCodeFor(Writer, dataSet, setting.DBProviderNameSpace, setting.UsingNameSpaces, Setting.LanguageToEnum(setting.Language));
             return Writer.ToString();
         }
 
         public string getactionclass(DataSet dataSet, Setting setting)
         {
             StringWriter Writer = new StringWriter();
-            // This output is also placed in EntityNameSpace, while WriteCode uses
-            // DBActionNameSpace for the same class.
-            this.GenerateActionCodeFor(Writer, dataSet, setting.EntityNameSpace, setting.UsingNameSpaces, Setting.LanguageToEnum(setting.Language));
+            // As getclass, with DBActionNameSpace, as WriteCode uses for the same class.
+            this.setting = setting;
+            this.GenerateActionCodeFor(Writer, dataSet, setting.DBActionNameSpace, setting.UsingNameSpaces, Setting.LanguageToEnum(setting.Language));
             return Writer.ToString();
         }
         private void GenerateCodeFor(TextWriter textWriter, DataSet dataSet, string nameSpace, ArrayList usingNameSpaces, Enums.CodeProviderEnum cpe)
@@ -145,9 +158,8 @@ namespace MyAddins
                 nms.Imports.Add(new CodeNamespaceImport(usingNameSpace));
             }
 
-            // The imports are decided from the instance's own setting field, not from a Setting
-            // passed to getclass or getactionclass. The default constructor leaves that field at a
-            // fresh Setting.
+            // The imports are decided from the instance's own setting field, which getclass and
+            // getactionclass set to the Setting they are passed.
             if (setting.EntityNameSpace != setting.EntityActionNameSpace)
             {
                 nms.Imports.Add(new CodeNamespaceImport(setting.EntityNameSpace));
@@ -261,8 +273,8 @@ namespace MyAddins
                         oClass.Members.Add(cmmUpdate);
                     }
 
-                    // DeleteRecord
-                    if (setting.BAction[3])
+                    // DeleteRecord, which Delete(obj) calls as well
+                    if (setting.BAction[2] || setting.BAction[3])
                     {
                         CodeMemberMethod cmmDelete = new CodeMemberMethod();
                         cmmDelete.Comments.Add(new CodeCommentStatement("<summary>通过主键删除一个" + dtbl.ExtendedProperties["ClassName"].ToString() + "实体</summary>", true));
@@ -371,9 +383,9 @@ namespace MyAddins
                                 col.DataType
                                 );
 
-                            // The reader value is cast directly to the column's .NET type. Each
-                            // column the reader returns is therefore expected to hold a non-null
-                            // value of that type.
+                            // The reader value is cast directly to the column's .NET type. A NULL
+                            // in a nullable column is skipped, so the property keeps its initial
+                            // value.
                             cs = new CodeAssignStatement(
                                 propRef,
                                 new CodeCastExpression(
@@ -384,6 +396,13 @@ namespace MyAddins
                                 )
                                 )
                                 );
+                            if (col.AllowDBNull)
+                            {
+                                cs = new CodeConditionStatement(new CodeBinaryOperatorExpression(
+                                    new CodeMethodInvokeExpression(new CodeTypeReferenceExpression(typeof(Convert)), "IsDBNull", new CodeIndexerExpression(new CodeVariableReferenceExpression("dr"), new CodePrimitiveExpression(col.Caption))),
+                                    CodeBinaryOperatorType.ValueEquality,
+                                    new CodePrimitiveExpression(false)), cs);
+                            }
                             ogate.Statements.Add(cs);
                         }
                         ogate.Statements.Add(new CodeMethodReturnStatement(new CodeVariableReferenceExpression("tempObject")));
@@ -555,11 +574,13 @@ namespace MyAddins
                                 cmmSave.Statements.Add(new CodeSnippetExpression("myCommand.Parameters.Add(\"@" + col.Caption + "\", " + Setting.GetSqlDbType(col, true) + ").Value = obj." + col.Caption));
                             }
                         }
-                        // The connection is opened just before execution and closed right after.
-                        // The Close call is not inside a finally block.
+                        // The connection is opened just before execution and closed right after,
+                        // in a finally block.
+                        CodeTryCatchFinallyStatement trySave = new CodeTryCatchFinallyStatement();
                         cmmSave.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Open"));
-                        cmmSave.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myCommand"), "ExecuteNonQuery"));
-                        cmmSave.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Close"));
+                        trySave.TryStatements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myCommand"), "ExecuteNonQuery"));
+                        trySave.FinallyStatements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Close"));
+                        cmmSave.Statements.Add(trySave);
 
                         oClass.Members.Add(cmmSave);
                     }
@@ -597,9 +618,11 @@ namespace MyAddins
                             cmmUpdate.Statements.Add(new CodeSnippetExpression("myCommand.Parameters.Add(\"@" + col.Caption + "\", " + Setting.GetSqlDbType(col, true) + ").Value = obj." + col.Caption));
                         }
 
+                        CodeTryCatchFinallyStatement tryUpdate = new CodeTryCatchFinallyStatement();
                         cmmUpdate.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Open"));
-                        cmmUpdate.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myCommand"), "ExecuteNonQuery"));
-                        cmmUpdate.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Close"));
+                        tryUpdate.TryStatements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myCommand"), "ExecuteNonQuery"));
+                        tryUpdate.FinallyStatements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Close"));
+                        cmmUpdate.Statements.Add(tryUpdate);
 
                         oClass.Members.Add(cmmUpdate);
                     }
@@ -617,23 +640,22 @@ namespace MyAddins
 												 new CodeParameterDeclarationExpression(dtbl.ExtendedProperties["ClassName"].ToString(),"obj") 
 											 }
                             );
+                        // One call of the key-based Delete overload, which is generated with this
+                        // method, passes the value of every key column.
+                        CodeMethodInvokeExpression cmiDelete = new CodeMethodInvokeExpression(new CodeThisReferenceExpression(), "Delete" + dtbl.ExtendedProperties["ClassName"].ToString());
                         foreach (DataColumn col in dtbl.Columns)
                         {
                             if (col.ExtendedProperties["Key"] != null)
                             {
-                                // One call is emitted per key column, each passing only that
-                                // column's value. With a single key column this calls the
-                                // key-based Delete overload, which exists only when BAction[3] is
-                                // set.
-                                cmmDelete.Statements.Add(new CodeMethodInvokeExpression(new CodeThisReferenceExpression(), "Delete" + dtbl.ExtendedProperties["ClassName"].ToString(),
-                                    new CodeSnippetExpression("obj." + col.Caption)));
+                                cmiDelete.Parameters.Add(new CodeSnippetExpression("obj." + col.Caption));
                             }
                         }
+                        cmmDelete.Statements.Add(cmiDelete);
                         oClass.Members.Add(cmmDelete);
                     }
 
-                    // DeleteRecord
-                    if (setting.BAction[3])
+                    // DeleteRecord, which Delete(obj) calls as well
+                    if (setting.BAction[2] || setting.BAction[3])
                     {
                         CodeMemberMethod cmmDelete = new CodeMemberMethod();
                         cmmDelete.Comments.Add(new CodeCommentStatement("<summary>通过主键删除一个" + dtbl.ExtendedProperties["ClassName"].ToString() + "实体</summary>", true));
@@ -672,9 +694,11 @@ namespace MyAddins
                             }
                         }
 
+                        CodeTryCatchFinallyStatement tryDelete = new CodeTryCatchFinallyStatement();
                         cmmDelete.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Open"));
-                        cmmDelete.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myCommand"), "ExecuteNonQuery"));
-                        cmmDelete.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Close"));
+                        tryDelete.TryStatements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myCommand"), "ExecuteNonQuery"));
+                        tryDelete.FinallyStatements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Close"));
+                        cmmDelete.Statements.Add(tryDelete);
                         oClass.Members.Add(cmmDelete);
 
                     }
@@ -720,14 +744,15 @@ namespace MyAddins
                             }
                         }
 
+                        CodeTryCatchFinallyStatement tryGet = new CodeTryCatchFinallyStatement();
                         cmmGet.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Open"));
-                        cmmGet.Statements.Add(new CodeAssignStatement(
+                        tryGet.TryStatements.Add(new CodeAssignStatement(
                             new CodeVariableReferenceExpression("reader"),
                             new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myCommand"), "ExecuteReader")
                             ));
 
                         // Only the first row is mapped; any further rows are ignored.
-                        cmmGet.Statements.Add(new CodeConditionStatement(
+                        tryGet.TryStatements.Add(new CodeConditionStatement(
                             new CodeSnippetExpression("reader.Read()"),
                             new CodeStatement[] 
 											 { 
@@ -737,7 +762,8 @@ namespace MyAddins
 											 },
                             new CodeStatement[] { }
                             ));
-                        cmmGet.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Close"));
+                        tryGet.FinallyStatements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Close"));
+                        cmmGet.Statements.Add(tryGet);
                         cmmGet.Statements.Add(new CodeMethodReturnStatement(new CodeVariableReferenceExpression(dtbl.ExtendedProperties["ClassName"].ToString().ToLower())));
 
                         oClass.Members.Add(cmmGet);
@@ -764,13 +790,14 @@ namespace MyAddins
                             new CodeSnippetExpression("CommandType.StoredProcedure")));
                         cmmGetRecordsList.Statements.Add(new CodeVariableDeclarationStatement("ArrayList", "arraylist", new CodeObjectCreateExpression("ArrayList")));
                         cmmGetRecordsList.Statements.Add(new CodeVariableDeclarationStatement("SqlDataReader", "reader"));
+                        CodeTryCatchFinallyStatement tryGetRecordsList = new CodeTryCatchFinallyStatement();
                         cmmGetRecordsList.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Open"));
-                        cmmGetRecordsList.Statements.Add(new CodeAssignStatement(new CodeVariableReferenceExpression("reader"), new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myCommand"),"ExecuteReader")));
+                        tryGetRecordsList.TryStatements.Add(new CodeAssignStatement(new CodeVariableReferenceExpression("reader"), new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myCommand"),"ExecuteReader")));
 
                         // The counter only advances with each row read; its value is not used
                         // inside the loop.
                         CodeVariableDeclarationStatement counterDeclaration = new CodeVariableDeclarationStatement(typeof(int), "i", new CodePrimitiveExpression(0));
-                        cmmGetRecordsList.Statements.Add(counterDeclaration);
+                        tryGetRecordsList.TryStatements.Add(counterDeclaration);
                         CodeIterationStatement forStatement = new CodeIterationStatement();
                         forStatement.InitStatement = new CodeAssignStatement(new CodeVariableReferenceExpression("i"), new CodePrimitiveExpression(1));
                         forStatement.IncrementStatement = new CodeAssignStatement(
@@ -779,8 +806,9 @@ namespace MyAddins
                         // an empty ArrayList.
                         forStatement.TestExpression = new CodeSnippetExpression("reader.Read()");
                         forStatement.Statements.Add(new CodeSnippetExpression("arraylist.Add(Populate" + dtbl.ExtendedProperties["ClassName"].ToString() + "FromIDataReader(reader))"));
-                        cmmGetRecordsList.Statements.Add(forStatement);
-                        cmmGetRecordsList.Statements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Close"));
+                        tryGetRecordsList.TryStatements.Add(forStatement);
+                        tryGetRecordsList.FinallyStatements.Add(new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("myConnection"), "Close"));
+                        cmmGetRecordsList.Statements.Add(tryGetRecordsList);
                         cmmGetRecordsList.Statements.Add(new CodeMethodReturnStatement(new CodeVariableReferenceExpression("arraylist")));
 
                         oClass.Members.Add(cmmGetRecordsList);

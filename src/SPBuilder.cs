@@ -96,8 +96,23 @@ namespace MyAddins
 				// A table with no "Active" property converts from null to false and is skipped.
 				if(System.Convert.ToBoolean(dt.ExtendedProperties["Active"]))
 				{
-					// BAction[2] is never checked, so only indexes 0, 1, 3, 4 and 5 choose which
-					// procedures are produced.
+					// BAction[2] has no procedure of its own: the delete procedure serves both
+					// deletes, so it is produced when either index 2 or 3 is set.
+					// The last non-key column ends the column lists and the last key column ends
+					// the key lists; each other item is followed by its separator.
+					int lastField=0;
+					int lastKey=0;
+					for(int i=1;i<=dt.Columns.Count;i++)
+					{
+						if(dt.Columns[i-1].ExtendedProperties["Key"]==null)
+						{
+							lastField=i;
+						}
+						else
+						{
+							lastKey=i;
+						}
+					}
 					if(setting.BAction[0])
 					{
 						string procName="Sp_Save"+dt.ExtendedProperties["ClassName"].ToString();
@@ -115,14 +130,13 @@ namespace MyAddins
 
 						tw.WriteLine(execSP.AddSP("CREATE PROCEDURE "+procName));
 
-						// The comma placement assumes the last column is not a key. If it is, the
-						// list of non-key parameters ends in a trailing comma.
+						// Key columns are not parameters here; the last non-key one takes no comma.
 						for(int i=1;i<=dt.Columns.Count;i++)
 						{
 							DataColumn dc=dt.Columns[i-1];
 							if(dc.ExtendedProperties["Key"]==null)
 							{
-								if(i==dt.Columns.Count)
+								if(i==lastField)
 								{
 									tw.WriteLine(execSP.AddSP("@"+dc.Caption+"\t"+Setting.GetSqlDbType(dc,false)));
 								}
@@ -136,15 +150,14 @@ namespace MyAddins
 				
 						tw.Write(execSP.AddSP("insert into ["+dt.TableName+"] ("));
 
-						// Same rule as the parameters: the closing ")" is written only when the
-						// last column is not a key. Key columns are left out because they take no
-						// value on insert.
+						// Same rule as the parameters: the last non-key column closes the list with
+						// ")". Key columns are left out because they take no value on insert.
 						for(int i=1;i<=dt.Columns.Count;i++)
 						{
 							DataColumn dc=dt.Columns[i-1];
 							if(dc.ExtendedProperties["Key"]==null)
 							{
-								if(i==dt.Columns.Count)
+								if(i==lastField)
 								{
 									tw.Write(execSP.AddSP("["+dc.Caption+"])"));
 								}
@@ -162,7 +175,7 @@ namespace MyAddins
 							DataColumn dc=dt.Columns[i-1];
 							if(dc.ExtendedProperties["Key"]==null)
 							{
-								if(i==dt.Columns.Count)
+								if(i==lastField)
 								{
 									// "\r\n" ends the insert line because Write adds no line
 									// break.
@@ -225,10 +238,9 @@ namespace MyAddins
 							DataColumn dc=dt.Columns[i-1];
 							if(dc.ExtendedProperties["Key"]==null)
 							{
-								if(i==dt.Columns.Count)
+								if(i==lastField)
 								{
-									// The " where " joining text is written only after the last
-									// column, so that column must not be a key.
+									// The " where " joining text follows the last non-key column.
 									tw.Write(execSP.AddSP("["+dc.Caption+"]=@"+dc.Caption+" where "));
 								}
 								else
@@ -237,14 +249,13 @@ namespace MyAddins
 								}
 							}
 						}
-						// Each key column adds its own "[col]=@col" line with no AND between them.
-						// The output is only valid with exactly one key column.
+						// The key conditions are joined by " and "; the last one ends the line.
 						for(int i=1;i<=dt.Columns.Count;i++)
 						{
 							DataColumn dc=dt.Columns[i-1];
 							if(dc.ExtendedProperties["Key"]!=null)
 							{
-								tw.Write(execSP.AddSP("["+dc.Caption+"]=@"+dc.Caption+"\r\n"));
+								tw.Write(execSP.AddSP("["+dc.Caption+"]=@"+dc.Caption+(i==lastKey?"\r\n":" and ")));
 							}
 						}
 						if(this.isExecSP)
@@ -259,7 +270,7 @@ namespace MyAddins
 
 						tw.WriteLine("");
 					}
-					if(setting.BAction[3])
+					if(setting.BAction[2]||setting.BAction[3])
 					{
 						string procName="Sp_Delete"+dt.ExtendedProperties["ClassName"].ToString();
 					
@@ -281,19 +292,19 @@ namespace MyAddins
 							DataColumn dc=dt.Columns[i-1];
 							if(dc.ExtendedProperties["Key"]!=null)
 							{
-								tw.WriteLine(execSP.AddSP("@"+dc.Caption+"\t"+Setting.GetSqlDbType(dc,false)));
+								tw.WriteLine(execSP.AddSP("@"+dc.Caption+"\t"+Setting.GetSqlDbType(dc,false)+(i==lastKey?"":",")));
 							}
 						}
 						tw.WriteLine(execSP.AddSP("AS"));
 
-						// One delete statement is written for each key column, each filtered on
-						// that single column.
+						// One delete statement filters on all key columns together.
+						tw.Write(execSP.AddSP("delete from ["+dt.TableName+"] where "));
 						for(int i=1;i<=dt.Columns.Count;i++)
 						{
 							DataColumn dc=dt.Columns[i-1];
 							if(dc.ExtendedProperties["Key"]!=null)
 							{
-								tw.WriteLine(execSP.AddSP("delete from ["+dt.TableName+"] where ["+dc.Caption+"] = @"+dc.Caption));
+								tw.Write(execSP.AddSP("["+dc.Caption+"] = @"+dc.Caption+(i==lastKey?"\r\n":" and ")));
 							}
 						}
 						if(this.isExecSP)
@@ -329,17 +340,18 @@ namespace MyAddins
 							DataColumn dc=dt.Columns[i-1];
 							if(dc.ExtendedProperties["Key"]!=null)
 							{
-								tw.WriteLine(execSP.AddSP("@"+dc.Caption+"\t"+Setting.GetSqlDbType(dc,false)));
+								tw.WriteLine(execSP.AddSP("@"+dc.Caption+"\t"+Setting.GetSqlDbType(dc,false)+(i==lastKey?"":",")));
 							}
 						}
 						tw.WriteLine(execSP.AddSP("AS"));
 
+						tw.Write(execSP.AddSP("select * from ["+dt.TableName+"] where "));
 						for(int i=1;i<=dt.Columns.Count;i++)
 						{
 							DataColumn dc=dt.Columns[i-1];
 							if(dc.ExtendedProperties["Key"]!=null)
 							{
-								tw.WriteLine(execSP.AddSP("select * from ["+dt.TableName+"] where ["+dc.Caption+"] = @"+dc.Caption));
+								tw.Write(execSP.AddSP("["+dc.Caption+"] = @"+dc.Caption+(i==lastKey?"\r\n":" and ")));
 							}
 						}
 						if(this.isExecSP)
@@ -372,16 +384,8 @@ namespace MyAddins
 
 						tw.WriteLine(execSP.AddSP("AS"));
 
-						// The select-all statement repeats once for each key column. It is never
-						// written when the table has no key column.
-						for(int i=1;i<=dt.Columns.Count;i++)
-						{
-							DataColumn dc=dt.Columns[i-1];
-							if(dc.ExtendedProperties["Key"]!=null)
-							{
-								tw.WriteLine(execSP.AddSP("select * from ["+dt.TableName+"]"));
-							}
-						}
+						// The select-all statement is written once, whatever the keys.
+						tw.WriteLine(execSP.AddSP("select * from ["+dt.TableName+"]"));
 						if(this.isExecSP)
 						{
 							execSP.Exec();

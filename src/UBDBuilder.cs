@@ -73,11 +73,16 @@ namespace MyAddins
             {
                 string filepath = (this.filepath + fileclassName + extName);
                 // FileMode.Create overwrites an existing file of the same name without warning. If
-                // generation throws, the writer is not closed and the file is left open and
-                // partial.
+                // generation throws, the writer is still closed, leaving a partial file.
                 TextWriter textWriter = new StreamWriter(new FileStream(filepath, FileMode.Create));
-                this.GenerateCodeFor(textWriter, table, setting.EntityNameSpace, setting.UsingNameSpaces, cpe);
-                textWriter.Close();
+                try
+                {
+                    this.GenerateCodeFor(textWriter, table, setting.EntityNameSpace, setting.UsingNameSpaces, cpe);
+                }
+                finally
+                {
+                    textWriter.Close();
+                }
                 // The file is added to the project only after the writer is closed, so the project
                 // sees the complete contents.
                 this.project.ProjectItems.AddFromFile(filepath);
@@ -90,8 +95,14 @@ namespace MyAddins
                 // "UserAction.cs".
                 string filepath = (this.filepath + fileclassName + "Action" + extName);//the class name
                 TextWriter textWriter = new StreamWriter(new FileStream(filepath, FileMode.Create));
-                this.GenerateActionCodeFor(textWriter, table, setting.EntityActionNameSpace, setting.UsingNameSpaces, cpe);
-                textWriter.Close();
+                try
+                {
+                    this.GenerateActionCodeFor(textWriter, table, setting.EntityActionNameSpace, setting.UsingNameSpaces, cpe);
+                }
+                finally
+                {
+                    textWriter.Close();
+                }
                 this.project.ProjectItems.AddFromFile(filepath);
             }
             return fileclassName;
@@ -110,15 +121,15 @@ namespace MyAddins
             return textWriter.ToString();
         }
         /// <summary>
-        /// Uses EntityNameSpace, not EntityActionNameSpace, so the preview can differ in namespace
-        /// from the file CreateEntityClassFile writes; the extra imports inside still come from the
-        /// stored setting.
+        /// Uses EntityActionNameSpace, as the file CreateEntityClassFile writes; the passed setting
+        /// becomes the stored one, which the imports, methods and connection string come from.
         /// </summary>
         public string getactionclass(DataTable dataTable, Setting setting)
         {
             TextWriter textWriter = new StringWriter();
+            this.setting = setting;
 
-            this.GenerateActionCodeFor(textWriter, dataTable, setting.EntityNameSpace, setting.UsingNameSpaces, Setting.LanguageToEnum(setting.Language));
+            this.GenerateActionCodeFor(textWriter, dataTable, setting.EntityActionNameSpace, setting.UsingNameSpaces, Setting.LanguageToEnum(setting.Language));
 
             return textWriter.ToString();
         }
@@ -348,8 +359,9 @@ namespace MyAddins
                 cmm5.ReturnType = null;
                 cmm5.Attributes = MemberAttributes.Public | MemberAttributes.Static;
                 // Key columns are those with a non-null "Key" extended property. Each one adds a
-                // parameter and also its own separate provider call, so a composite key produces
-                // one call per column.
+                // parameter and an argument of the one provider call, so a composite key is passed
+                // whole.
+                CodeMethodInvokeExpression cmi = new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("DataProvider.Instance()"), "Delete" + className);
                 foreach (DataColumn dc in table.Columns)
                 {
                     if (((Hashtable)dc.ExtendedProperties)["Key"] != null)
@@ -357,10 +369,10 @@ namespace MyAddins
                         cmm5.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
 														new CodeParameterDeclarationExpression(dc.DataType,dc.Caption)
 													 });
-                        CodeMethodInvokeExpression cmi = new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("DataProvider.Instance()"), "Delete" + className, new CodeExpression[] { new CodeVariableReferenceExpression(dc.Caption) });
-                        cmm5.Statements.Add(cmi);
+                        cmi.Parameters.Add(new CodeVariableReferenceExpression(dc.Caption));
                     }
                 }
+                cmm5.Statements.Add(cmi);
                 ctd.Members.Add(cmm5);
             }
             if (this.setting.BAction[4] == true)
@@ -370,9 +382,9 @@ namespace MyAddins
                 cmm4.Name = "Get" + className;
                 cmm4.ReturnType = new CodeTypeReference(className);
                 cmm4.Attributes = MemberAttributes.Public | MemberAttributes.Static;
-                // For a composite key, one return statement is emitted per key column and only the
-                // first is reached. With no key column, the method has no return and the generated
-                // code will not compile.
+                // One return statement passes every key column to the provider, so a composite key
+                // is passed whole and a table with no key column still returns.
+                CodeMethodInvokeExpression cmi = new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("DataProvider.Instance()"), "Get" + className);
                 foreach (DataColumn dc in table.Columns)
                 {
                     if (((Hashtable)dc.ExtendedProperties)["Key"] != null)
@@ -380,10 +392,10 @@ namespace MyAddins
                         cmm4.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
 														new CodeParameterDeclarationExpression(dc.DataType,dc.Caption)
 													 });
-                        CodeMethodInvokeExpression cmi = new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("DataProvider.Instance()"), "Get" + className, new CodeExpression[] { new CodeVariableReferenceExpression(dc.Caption) });
-                        cmm4.Statements.Add(new CodeMethodReturnStatement(cmi));
+                        cmi.Parameters.Add(new CodeVariableReferenceExpression(dc.Caption));
                     }
                 }
+                cmm4.Statements.Add(new CodeMethodReturnStatement(cmi));
                 ctd.Members.Add(cmm4);
             }
             if (this.setting.BAction[5] == true)

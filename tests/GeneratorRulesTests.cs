@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using EnvDTE;
 using MyAddins;
@@ -99,6 +100,7 @@ namespace MyAddins.Tests
 			Setting setting = TestData.Setting("C#.Net", "三层架构");
 			DataSet dataSet = new DataSet();
 			dataSet.Tables.Add(TestData.Customer());
+			dataSet.Tables.Add(TestData.OrderLine());
 
 			string script = new SPBuilder(setting, "", false, ref noProject).getWriteCode(dataSet).Replace("\r\n", "\n");
 
@@ -107,6 +109,66 @@ namespace MyAddins.Tests
 			Assert.Contains("update [Customer] set [Name]=@Name,[Birthday]=@Birthday where [Id]=@Id", script);
 			Assert.Contains("delete from [Customer] where [Id] = @Id", script);
 			Assert.Contains("CREATE PROCEDURE Sp_GetCustomerEntitys", script);
+			// A composite key that comes last: joined by and, and no column list left open.
+			Assert.Contains("@Note\tNVarChar(20)\nAS\ninsert into [OrderLine] ([Amount],[Note]) values (@Amount,@Note)\n", script);
+			Assert.Contains("update [OrderLine] set [Amount]=@Amount,[Note]=@Note where [OrderId]=@OrderId and [Line]=@Line\n", script);
+			Assert.Contains("@OrderId\tInt,\n@Line\tInt\nAS\ndelete from [OrderLine] where [OrderId] = @OrderId and [Line] = @Line\nGO", script);
+			Assert.Contains("@OrderId\tInt,\n@Line\tInt\nAS\nselect * from [OrderLine] where [OrderId] = @OrderId and [Line] = @Line\nGO", script);
+			Assert.Contains("CREATE PROCEDURE Sp_GetOrderLineEntitys\nAS\nselect * from [OrderLine]\nGO", script);
+		}
+
+		/// <summary>Entity, action, DataProvider and SqlDataProvider text as the preview gives it, compiled by the C# compiler.</summary>
+		private System.Reflection.Assembly CompileThreeLayer(DataTable table, Setting setting)
+		{
+			DataSet dataSet = new DataSet();
+			dataSet.Tables.Add(table);
+			DBProvider provider = new DBProvider(setting, ref noProject, "");
+			string[] sources = { new UBDBuilder().getclass(table, setting), new UBDBuilder().getactionclass(table, setting), provider.getclass(dataSet, setting), provider.getactionclass(dataSet, setting) };
+			System.CodeDom.Compiler.CompilerResults results = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+				new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Xml.dll" }) { GenerateInMemory = true }, sources);
+			Assert.Equal("", string.Join("\n", results.Errors.Cast<System.CodeDom.Compiler.CompilerError>().Where(error => !error.IsWarning)));
+			return results.CompiledAssembly;
+		}
+
+		[Fact]
+		public void TheThreeLayerCodeForACompositeKeyCompilesAndMapsNulls()
+		{
+			Setting setting = TestData.Setting("C#.Net", "三层架构");
+			System.Reflection.Assembly assembly = CompileThreeLayer(TestData.OrderLine(), setting);
+
+			DataTable rows = new DataTable();
+			rows.Columns.Add("Amount", typeof(decimal));
+			rows.Columns.Add("Note", typeof(string));
+			rows.Columns.Add("OrderId", typeof(int));
+			rows.Columns.Add("Line", typeof(int));
+			rows.Rows.Add(12.5m, DBNull.Value, 7, 2);
+			IDataReader reader = rows.CreateDataReader();
+			reader.Read();
+			object line = assembly.GetType("Business.DataProvider.DataProvider").GetMethod("PopulateOrderLineEntityFromIDataReader").Invoke(null, new object[] { reader });
+			Assert.Equal(12.5m, line.GetType().GetProperty("Amount").GetValue(line));
+			Assert.Equal("", line.GetType().GetProperty("Note").GetValue(line));
+			Assert.Equal(2, line.GetType().GetProperty("Line").GetValue(line));
+
+			setting.BAction[3] = false;
+			CompileThreeLayer(TestData.OrderLine(), setting);
+			DataSet dataSet = new DataSet();
+			dataSet.Tables.Add(TestData.OrderLine());
+			Assert.Contains("CREATE PROCEDURE Sp_DeleteOrderLineEntity", new SPBuilder(setting, "", false, ref noProject).getWriteCode(dataSet));
+		}
+
+		[Fact]
+		public void ABuilderMadeWithoutArgumentsFollowsThePassedSetting()
+		{
+			Setting setting = TestData.Setting("C#.Net", "三层架构");
+			setting.BAction[0] = false;
+			DataSet dataSet = new DataSet();
+			dataSet.Tables.Add(TestData.Customer());
+
+			string provider = new DBProvider().getclass(dataSet, setting);
+			Assert.DoesNotContain("SaveCustomerEntity", provider);
+			Assert.Contains("Initial Catalog=Shop", provider);
+			Assert.DoesNotContain("SaveCustomerEntity", new DBProvider().getactionclass(dataSet, setting));
+			Assert.DoesNotContain("SaveCustomerEntity", new UBDBuilder().getactionclass(dataSet.Tables[0], setting));
 		}
 
 		[Fact]

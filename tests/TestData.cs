@@ -26,6 +26,20 @@ namespace MyAddins.Tests
 			return table;
 		}
 
+		/// <summary>OrderLine(Amount Decimal, Note String(20), OrderId and Line the key, last), ClassName OrderLineEntity, active.</summary>
+		public static DataTable OrderLine()
+		{
+			DataTable table = new DataTable("OrderLine");
+			table.ExtendedProperties["ClassName"] = "OrderLineEntity";
+			table.ExtendedProperties["Comments"] = "该类的摘要说明";
+			table.ExtendedProperties["Active"] = true;
+			table.Columns.Add("Amount", typeof(decimal));
+			table.Columns.Add("Note", typeof(string)).MaxLength = 20;
+			table.Columns.Add("OrderId", typeof(int)).ExtendedProperties.Add("Key", "primary");
+			table.Columns.Add("Line", typeof(int)).ExtendedProperties.Add("Key", "primary");
+			return table;
+		}
+
 		public static Setting Setting(string language, string structure)
 		{
 			return new Setting { Language = language, Struct = structure, Project = "Demo", DBType = "MsSqlServer", DBSrc = "Provider=SQLOLEDB;Data Source=db;Initial Catalog=Shop" };
