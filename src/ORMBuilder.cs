@@ -63,8 +63,14 @@ namespace MyAddins
 				string file=filepath + className + fileExtName;
 				// FileMode.Create overwrites an existing file with the same name without asking.
 				TextWriter textWriter=new StreamWriter(new FileStream(file,FileMode.Create));
-				GenerateCodeFor(textWriter,table,setting.EntityNameSpace,setting.UsingNameSpaces,cp);
-				textWriter.Close();
+				try
+				{
+					GenerateCodeFor(textWriter,table,setting.EntityNameSpace,setting.UsingNameSpaces,cp);
+				}
+				finally
+				{
+					textWriter.Close();
+				}
 				project.ProjectItems.AddFromFile(file);
 			}
 			if(setting.BFile[1])
@@ -72,8 +78,14 @@ namespace MyAddins
 				//创建实体业务逻辑类
 				string actionfile=filepath + className + "Action"+ fileExtName;
 				TextWriter textWriter=new StreamWriter(new FileStream(actionfile,FileMode.Create));
-				GenerateActionCodeFor(textWriter,table,setting.EntityActionNameSpace,setting.UsingNameSpaces,cp);
-				textWriter.Close();
+				try
+				{
+					GenerateActionCodeFor(textWriter,table,setting.EntityActionNameSpace,setting.UsingNameSpaces,cp);
+				}
+				finally
+				{
+					textWriter.Close();
+				}
 				project.ProjectItems.AddFromFile(actionfile);
 			}
 			return className;
@@ -93,9 +105,10 @@ namespace MyAddins
 		public string getactionclass(DataTable dataTable,Setting setting)
 		{
 			System.IO.StringWriter stringWriter=new System.IO.StringWriter();
-			// This passes EntityNameSpace, so the text version of the Action class lands in the
-			// entity namespace rather than EntityActionNameSpace.
-			GenerateActionCodeFor(stringWriter,dataTable,setting.EntityNameSpace,setting.UsingNameSpaces,Setting.LanguageToEnum(setting.Language));
+			// The passed setting chooses the methods and imports, and the text version of the
+			// Action class lands in EntityActionNameSpace, as the file does.
+			this.setting=setting;
+			GenerateActionCodeFor(stringWriter,dataTable,setting.EntityActionNameSpace,setting.UsingNameSpaces,Setting.LanguageToEnum(setting.Language));
 			return stringWriter.ToString();
 		}
 
@@ -353,9 +366,9 @@ namespace MyAddins
 						memberDelByKey.Statements.Add(exp); 
 					}
 				}
-				// Calls the Delete(obj) overload. It resolves only when BAction[2] also generated
-				// that overload.
-				exp =new CodeSnippetExpression("Delete(obj)");
+				// Deletes through the entity itself, as the Delete(obj) overload does, so it does
+				// not depend on BAction[2].
+				exp =new CodeSnippetExpression("obj.Delete()");
 				memberDelByKey.Statements.Add(exp);
 				classType.Members.Add(memberDelByKey);
 			}

@@ -133,20 +133,26 @@ namespace MyAddins
 		private void WriteClassMapFile(string mapFile)
 		{
 			XmlTextWriter writer = new XmlTextWriter(mapFile,System.Text.Encoding.UTF8);
-			writer.WriteStartDocument();
-			
-			
-			writer.WriteStartElement(MAP);
-			
-			
-			// The ds property must be set before WriteConfig runs, or this loop throws.
-			for(int i=0;i<this.ds.Tables.Count;i++)
+			try
 			{
-				this.WriteClassMap(writer,this.ds.Tables[i]);
-			}
+				writer.WriteStartDocument();
 			
-			writer.Flush();
-			writer.Close();
+			
+				writer.WriteStartElement(MAP);
+			
+			
+				// The ds property must be set before WriteConfig runs, or this loop throws.
+				for(int i=0;i<this.ds.Tables.Count;i++)
+				{
+					this.WriteClassMap(writer,this.ds.Tables[i]);
+				}
+			
+				writer.Flush();
+			}
+			finally
+			{
+				writer.Close();
+			}
 		}
 
 		public void WriteConfig()
@@ -232,10 +238,10 @@ namespace MyAddins
 			writer.WriteEndElement();
 
 			string sFolder=this.dbXmlFile;
-			// The path must contain a backslash, or LastIndexOf returns -1 and Substring throws.
-			// The class map is written beside the database file.
-			sFolder=sFolder.Substring(0,sFolder.LastIndexOf('\\'));
-			this.WriteClassMapFile(sFolder+"\\ClassMap.xml");
+			// The class map is written beside the database file: the folder keeps its last
+			// separator, "\\" or "/", and a plain file name has none.
+			sFolder=sFolder.Substring(0,sFolder.LastIndexOfAny(new char[]{'\\','/'})+1);
+			this.WriteClassMapFile(sFolder+"ClassMap.xml");
 
 				
 		}

@@ -169,6 +169,8 @@ namespace MyAddins.Tests
 			Assert.Contains("Initial Catalog=Shop", provider);
 			Assert.DoesNotContain("SaveCustomerEntity", new DBProvider().getactionclass(dataSet, setting));
 			Assert.DoesNotContain("SaveCustomerEntity", new UBDBuilder().getactionclass(dataSet.Tables[0], setting));
+			setting.Struct = "ORM 架构";
+			Assert.DoesNotContain("void Save(", new ORMBuilder().getactionclass(dataSet.Tables[0], setting));
 		}
 
 		[Fact]
@@ -187,6 +189,22 @@ namespace MyAddins.Tests
 			Assert.Equal("primary", id.GetAttribute("key"));
 			Assert.False(((XmlElement)map.SelectSingleNode("/class/attribute[@name='Name']")).HasAttribute("key"));
 			Assert.Null(table.ExtendedProperties["Active"]);
+		}
+
+		[Fact]
+		public void TheClassMapIsWrittenBesideADatabaseMapNamedWithSlashes()
+		{
+			string folder = TestData.NewFolder();
+			DataSet dataSet = new DataSet();
+			dataSet.Tables.Add(TestData.Customer());
+			XmlConfigWriter writer = new XmlConfigWriter(folder + "/DatabaseMap.xml", TestData.Setting("C#.Net", "ORM 架构"));
+			writer.DataSet = dataSet;
+
+			writer.WriteConfig();
+
+			XmlDocument map = new XmlDocument();
+			map.Load(Path.Combine(folder, "ClassMap.xml"));
+			Assert.Equal("Shop", ((XmlElement)map.SelectSingleNode("/map/class")).GetAttribute("database"));
 		}
 
 		[Fact]
