@@ -65,7 +65,10 @@ namespace MyAddins
 			{
 				// Doubling any closing bracket keeps a name such as "a]b" inside the brackets as
 				// "[a]]b]", and "WHERE 1=-1" matches no row, so only the column layout is fetched.
-				OleDbComm.CommandText = @"SELECT * FROM [" + objSchemaTable.Rows[i]["TABLE_NAME"].ToString().Replace("]", "]]") + "] WHERE 1=-1";
+				// A table in a named schema is read through that schema; a provider without
+				// schemas gives none.
+				string schema = objSchemaTable.Rows[i]["TABLE_SCHEMA"].ToString();
+				OleDbComm.CommandText = @"SELECT * FROM " + (schema == "" ? "" : "[" + schema.Replace("]", "]]") + "].") + "[" + objSchemaTable.Rows[i]["TABLE_NAME"].ToString().Replace("]", "]]") + "] WHERE 1=-1";
 				OleDbAdapter.SelectCommand = OleDbComm;
 				DataTable table = new DataTable();
 				// SchemaType.Source takes the key from the database itself; without a declared
@@ -115,7 +118,8 @@ namespace MyAddins
 			{
 				try
 				{
-					OleDbComm.CommandText = @"SELECT * FROM [" + objSchemaTable.Rows[i]["TABLE_NAME"].ToString().Replace("]", "]]") + "] WHERE 1=-1";
+					string schema = objSchemaTable.Rows[i]["TABLE_SCHEMA"].ToString();
+					OleDbComm.CommandText = @"SELECT * FROM " + (schema == "" ? "" : "[" + schema.Replace("]", "]]") + "].") + "[" + objSchemaTable.Rows[i]["TABLE_NAME"].ToString().Replace("]", "]]") + "] WHERE 1=-1";
 					OleDbAdapter.SelectCommand = OleDbComm;
 					
 					DataTable table = new DataTable(objSchemaTable.Rows[i]["TABLE_NAME"].ToString());
@@ -474,9 +478,6 @@ namespace MyAddins
 
 			string projectPath = Setting.GetFileDirPath(project.FullName);
 			#region  生成该项目的的配置环境信息到项目所在目录,以便"配置信息"对话框的调用
-			// FileMode.Create empties an existing file at once, before the template below is
-			// loaded.
-			TextWriter textWriter = new StreamWriter(new FileStream(projectPath + "MyCodeTools.Config", FileMode.Create));
 			//获取程序运行目录
 			string path = System.Reflection.Assembly.GetExecutingAssembly().Location;
 			string configPath = Setting.GetFileDirPath(path);
@@ -490,6 +491,9 @@ namespace MyAddins
 			// element; ConfigInfo is added under it and the result is written to the project
 			// folder. This Load is outside the try, so a missing template throws to the caller.
 			xmlDoc.Load(configPath + "MyCodeTools.Config");
+			// FileMode.Create empties an existing file at once, so it is opened only after the
+			// template has loaded.
+			TextWriter textWriter = new StreamWriter(new FileStream(projectPath + "MyCodeTools.Config", FileMode.Create));
 			try
 			{
 				System.Xml.XmlElement xmlElem = xmlDoc.CreateElement("ConfigInfo");
@@ -854,6 +858,7 @@ namespace MyAddins
 			if (hkml.GetValue("ShowWelcomeForm") != null)
 			{
 				string IsShow = hkml.GetValue("ShowWelcomeForm").ToString();
+				hkml.Close();
 				// Any stored value except "0" counts as showing the screen.
 				if (IsShow != "0")
 				{
@@ -866,6 +871,7 @@ namespace MyAddins
 			}
 			else
 			{
+				hkml.Close();
 				return false;
 			}
 		}
@@ -890,6 +896,10 @@ namespace MyAddins
 				{
 					hkml.SetValue("ShowWelcomeForm", "0");
 				}
+			}
+			if (hkml != null)
+			{
+				hkml.Close();
 			}
 		}
 

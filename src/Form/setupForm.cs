@@ -190,9 +190,9 @@ namespace MyAddins.Form
 			}
 		}
 		/// <summary>
-		/// Returns false only for an empty required field or a failed OleDb open, and copies the
-		/// page values into Connect.setting only after the connection test succeeds. Any other
-		/// exception is shown and still returns true, so the caller goes on to save or generate.
+		/// Returns false for an empty required field, a failed OleDb open or any other exception,
+		/// which is shown; the page values are copied into Connect.setting only after the
+		/// connection test succeeds.
 		/// </summary>
 		private bool checkData()
 		{
@@ -283,7 +283,7 @@ namespace MyAddins.Form
 			catch(System.Exception err)
 			{
 				MessageBox.Show("检查当前用户配置信息出错,错误信息:"+err.Message,"错误提示",MessageBoxButtons.OK,MessageBoxIcon.Error);							
-				return true;
+				return false;
 			}
 		}
 
