@@ -63,12 +63,7 @@ namespace MyAddins
 			//过滤掉没有主键的表
 			for(int i=0;i<objSchemaTable.Rows.Count;i++)
 			{
-				// Doubling any closing bracket keeps a name such as "a]b" inside the brackets as
-				// "[a]]b]", and "WHERE 1=-1" matches no row, so only the column layout is fetched.
-				// A table in a named schema is read through that schema; a provider without
-				// schemas gives none.
-				string schema = objSchemaTable.Rows[i]["TABLE_SCHEMA"].ToString();
-				OleDbComm.CommandText = @"SELECT * FROM " + (schema == "" ? "" : "[" + schema.Replace("]", "]]") + "].") + "[" + objSchemaTable.Rows[i]["TABLE_NAME"].ToString().Replace("]", "]]") + "] WHERE 1=-1";
+				OleDbComm.CommandText = ColumnLayoutQuery(objSchemaTable.Rows[i]);
 				OleDbAdapter.SelectCommand = OleDbComm;
 				DataTable table = new DataTable();
 				// SchemaType.Source takes the key from the database itself; without a declared
@@ -118,8 +113,7 @@ namespace MyAddins
 			{
 				try
 				{
-					string schema = objSchemaTable.Rows[i]["TABLE_SCHEMA"].ToString();
-					OleDbComm.CommandText = @"SELECT * FROM " + (schema == "" ? "" : "[" + schema.Replace("]", "]]") + "].") + "[" + objSchemaTable.Rows[i]["TABLE_NAME"].ToString().Replace("]", "]]") + "] WHERE 1=-1";
+					OleDbComm.CommandText = ColumnLayoutQuery(objSchemaTable.Rows[i]);
 					OleDbAdapter.SelectCommand = OleDbComm;
 					
 					DataTable table = new DataTable(objSchemaTable.Rows[i]["TABLE_NAME"].ToString());
@@ -144,6 +138,17 @@ namespace MyAddins
 				}
 			}			
 			return schemaDataSet;
+		}
+		/// <summary>
+		/// The query that fetches only the column layout of the table in a Tables schema row.
+		/// Doubling any closing bracket keeps a name such as "a]b" inside the brackets as "[a]]b]",
+		/// and "WHERE 1=-1" matches no row. A table in a named schema is read through that schema;
+		/// a provider without schemas gives none.
+		/// </summary>
+		private static string ColumnLayoutQuery(DataRow schemaRow)
+		{
+			string schema = schemaRow["TABLE_SCHEMA"].ToString();
+			return @"SELECT * FROM " + (schema == "" ? "" : "[" + schema.Replace("]", "]]") + "].") + "[" + schemaRow["TABLE_NAME"].ToString().Replace("]", "]]") + "] WHERE 1=-1";
 		}
 		/// <summary>
 		/// 取得表的架构信息
