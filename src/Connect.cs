@@ -85,9 +85,9 @@ namespace MyAddins
                     // The menu is appended after the last existing main menu bar control. Its
                     // caption is also used to find and remove it on disconnection.
                     Microsoft.Office.Core.CommandBar commandBar = (Microsoft.Office.Core.CommandBar)commands.AddCommandBar("代码工具(&C)", vsCommandBarType.vsCommandBarTypeMenu, commandbars["MenuBar"], commandbars["MenuBar"].Controls.Count + 1);
-                    cmdCodeTool.AddControl((commandBar), 1);
-                    cmdCodeToolSetup.AddControl((commandBar), 2);
-                    cmdexecSqlTool.AddControl((commandBar), 3);
+                    cmdCodeTool.AddControl(commandBar, 1);
+                    cmdCodeToolSetup.AddControl(commandBar, 2);
+                    cmdexecSqlTool.AddControl(commandBar, 3);
 
                     // The tool window GUID must stay constant so the host treats it as the same
                     // window on each load.

@@ -39,7 +39,7 @@ namespace MyAddins
 		/// </summary>
 		public string CreateEntityClassFile(DataTable table)
 		{
-			string className=((System.Collections.Hashtable)table.ExtendedProperties)["ClassName"].ToString();
+			string className=table.ExtendedProperties["ClassName"].ToString();
 			//創建實體類
 			string fileExtName=string.Empty;
 			// Any language other than "C#.Net" or "VB.Net" keeps the C# generator but leaves the
@@ -145,7 +145,7 @@ namespace MyAddins
 			}
 			
 			//创建类型 
-			string className=((System.Collections.Hashtable)table.ExtendedProperties)["ClassName"].ToString(); 
+			string className=table.ExtendedProperties["ClassName"].ToString(); 
 			CodeTypeDeclaration classType=new CodeTypeDeclaration(className); 
 			classType.IsClass=true; 
 			// The generated class derives from EntityObject, so usingNameSpaces must import the
@@ -153,7 +153,7 @@ namespace MyAddins
 			classType.BaseTypes.Add("EntityObject"); 
 			classType.TypeAttributes =TypeAttributes.Public; 
 			// The table must also carry a "Comments" extended property, or this line throws.
-			classType.Comments.Add(new CodeCommentStatement("<summary>" + ((System.Collections.Hashtable)table.ExtendedProperties)["Comments"].ToString()  + "</summary>",true));
+			classType.Comments.Add(new CodeCommentStatement("<summary>" + table.ExtendedProperties["Comments"].ToString()  + "</summary>",true));
 			nspace.Types.Add(classType); 
           
 			//生成属性（字符串常量） 
@@ -277,7 +277,7 @@ namespace MyAddins
 				nspace.Imports.Add(new CodeNamespaceImport(setting.EntityNameSpace));
 			}
 			//创建类型 
-			string className=((System.Collections.Hashtable)table.ExtendedProperties)["ClassName"].ToString(); 
+			string className=table.ExtendedProperties["ClassName"].ToString(); 
 			string classActionName = className + "Action";
 			CodeTypeDeclaration classType=new CodeTypeDeclaration(classActionName); 
 			classType.IsClass=true; 
@@ -359,7 +359,7 @@ namespace MyAddins
 				exp = new CodeSnippetExpression(className + " obj=new " + className + "()");
 				for (int ii=0;ii<table.Columns.Count;ii++)
 				{ 
-					if (((System.Collections.Hashtable)table.Columns[ii].ExtendedProperties)["Key"]!=null)
+					if (table.Columns[ii].ExtendedProperties["Key"]!=null)
 					{
 						memberDelByKey.Parameters.Add(new  CodeParameterDeclarationExpression(table.Columns[ii].DataType,table.Columns[ii].Caption)); 
 						exp =new CodeSnippetExpression("obj." + table.Columns[ii].Caption + "=" + table.Columns[ii].Caption);
@@ -386,7 +386,7 @@ namespace MyAddins
 				CodeExpression exp =new CodeExpression(); 
 				for (int ii=0;ii<table.Columns.Count;ii++)
 				{ 
-					if (((System.Collections.Hashtable)table.Columns[ii].ExtendedProperties)["Key"]!=null)
+					if (table.Columns[ii].ExtendedProperties["Key"]!=null)
 					{
 						memberGetByKey.Parameters.Add(new  CodeParameterDeclarationExpression(table.Columns[ii].DataType,table.Columns[ii].Caption)); 
 						exp =new CodeSnippetExpression("obj." + table.Columns[ii].Caption + "=" + table.Columns[ii].Caption);

@@ -33,7 +33,7 @@ namespace MyAddins
 		/// </summary>
 		public static bool CheckORMReference(Setting setting,EnvDTE._DTE applicationObject)
 		{
-			Project project=Setting.GetProject(Setting.GetProjects((_DTE)applicationObject,setting.Language),setting.Project);		
+			Project project=Setting.GetProject(Setting.GetProjects(applicationObject,setting.Language),setting.Project);		
 
 			VSLangProj.VSProject proj = null;
 
@@ -68,7 +68,7 @@ namespace MyAddins
 		{
 			// Adds the reference without checking for it first. Callers should call
 			// CheckORMReference before this to avoid adding it twice.
-			Project project=Setting.GetProject(Setting.GetProjects((_DTE)applicationObject,setting.Language),setting.Project);		
+			Project project=Setting.GetProject(Setting.GetProjects(applicationObject,setting.Language),setting.Project);		
 
 			VSLangProj.VSProject proj = null;
 

@@ -52,7 +52,7 @@ namespace MyAddins
         {
             // The table must carry a "ClassName" extended property; if it is absent the indexer
             // returns null and ToString throws before any file is written.
-            string fileclassName = ((Hashtable)table.ExtendedProperties)["ClassName"].ToString();
+            string fileclassName = table.ExtendedProperties["ClassName"].ToString();
             string extName = string.Empty;
             // Any Language other than "C#.Net" or "VB.Net" leaves extName empty and the provider
             // at CSharp, so the file is written as C# with no extension.
@@ -71,7 +71,7 @@ namespace MyAddins
             // independently, so either, both or neither may be produced.
             if (this.setting.BFile[0] == true)
             {
-                string filepath = (this.filepath + fileclassName + extName);
+                string filepath = this.filepath + fileclassName + extName;
                 // FileMode.Create overwrites an existing file of the same name without warning. If
                 // generation throws, the writer is still closed, leaving a partial file.
                 TextWriter textWriter = new StreamWriter(new FileStream(filepath, FileMode.Create));
@@ -93,7 +93,7 @@ namespace MyAddins
                 // The action file name is the class name plus "Action", matching the class name
                 // GenerateActionCodeFor declares; for class "User" and C# this gives
                 // "UserAction.cs".
-                string filepath = (this.filepath + fileclassName + "Action" + extName);//the class name
+                string filepath = this.filepath + fileclassName + "Action" + extName;//the class name
                 TextWriter textWriter = new StreamWriter(new FileStream(filepath, FileMode.Create));
                 try
                 {
@@ -164,12 +164,12 @@ namespace MyAddins
                 codeNameSpace.Imports.Add(new CodeNamespaceImport(ns));
             }
             //添加class
-            string className = ((Hashtable)table.ExtendedProperties)["ClassName"].ToString();
+            string className = table.ExtendedProperties["ClassName"].ToString();
             CodeTypeDeclaration ctd = new CodeTypeDeclaration(className);
             ctd.IsClass = true;
             ctd.TypeAttributes = TypeAttributes.Public;
             // The table must also carry a "Comments" extended property, or this line throws.
-            ctd.Comments.Add(new CodeCommentStatement("<summary>" + ((Hashtable)table.ExtendedProperties)["Comments"].ToString() + "</summary>", true));
+            ctd.Comments.Add(new CodeCommentStatement("<summary>" + table.ExtendedProperties["Comments"].ToString() + "</summary>", true));
 
             codeNameSpace.Types.Add(ctd);
 
@@ -271,7 +271,7 @@ namespace MyAddins
                 codeNameSpace.Imports.Add(new CodeNamespaceImport(this.setting.DBProviderNameSpace));
             }
             //添加class
-            string className = ((Hashtable)table.ExtendedProperties)["ClassName"].ToString();
+            string className = table.ExtendedProperties["ClassName"].ToString();
             string actionclassName = className + "Action";
             CodeTypeDeclaration ctd = new CodeTypeDeclaration(actionclassName);
             ctd.IsClass = true;
@@ -364,7 +364,7 @@ namespace MyAddins
                 CodeMethodInvokeExpression cmi = new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("DataProvider.Instance()"), "Delete" + className);
                 foreach (DataColumn dc in table.Columns)
                 {
-                    if (((Hashtable)dc.ExtendedProperties)["Key"] != null)
+                    if (dc.ExtendedProperties["Key"] != null)
                     {
                         cmm5.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
 														new CodeParameterDeclarationExpression(dc.DataType,dc.Caption)
@@ -387,7 +387,7 @@ namespace MyAddins
                 CodeMethodInvokeExpression cmi = new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("DataProvider.Instance()"), "Get" + className);
                 foreach (DataColumn dc in table.Columns)
                 {
-                    if (((Hashtable)dc.ExtendedProperties)["Key"] != null)
+                    if (dc.ExtendedProperties["Key"] != null)
                     {
                         cmm4.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
 														new CodeParameterDeclarationExpression(dc.DataType,dc.Caption)

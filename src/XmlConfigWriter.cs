@@ -120,13 +120,13 @@ namespace MyAddins
 					writer.WriteAttributeString("type",this.GetDataType(dt.Columns[i]));
 					if(dt.Columns[i].AutoIncrement)
 						writer.WriteAttributeString("increment","true");
-					if(((Hashtable)(dt.Columns[i].ExtendedProperties))["Key"]!=null)
-						writer.WriteAttributeString("key",((Hashtable)(dt.Columns[i].ExtendedProperties))["Key"].ToString());
+					if(dt.Columns[i].ExtendedProperties["Key"]!=null)
+						writer.WriteAttributeString("key",dt.Columns[i].ExtendedProperties["Key"].ToString());
 					writer.WriteEndElement();
 				}
 				writer.WriteString("\r\n  ");
 				writer.WriteEndElement();
-				((Hashtable)dt.ExtendedProperties)["Active"]=null;
+				dt.ExtendedProperties["Active"]=null;
 			}
 		}
 
