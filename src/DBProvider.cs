@@ -361,8 +361,7 @@ namespace MyAddins
                         ogate.Attributes = MemberAttributes.Public | MemberAttributes.Static;
                         ogate.Parameters.AddRange(new CodeParameterDeclarationExpression[] { new CodeParameterDeclarationExpression("IDataReader", "dr") });
 
-                        CodeStatement cs = new CodeStatement();
-                        cs = new CodeVariableDeclarationStatement
+                        CodeStatement cs = new CodeVariableDeclarationStatement
                             (
                             new CodeTypeReference(dtbl.ExtendedProperties["ClassName"].ToString()),
                             "tempObject",

@@ -122,13 +122,11 @@ namespace MyAddins
 			ICodeGenerator codeGen = null; 
 			if(cpe == CodeProviderEnum.CSharp) 
 			{ 
-				CSharpCodeProvider csProvider = new CSharpCodeProvider(); 
-				codeGen = csProvider.CreateGenerator(); 
+				codeGen = new CSharpCodeProvider().CreateGenerator(); 
 			} 
 			else if(cpe == CodeProviderEnum.VB) 
 			{ 
-				VBCodeProvider vbProvider = new VBCodeProvider(); 
-				codeGen = vbProvider.CreateGenerator(); 
+				codeGen = new VBCodeProvider().CreateGenerator(); 
 			} 
           
 			//建立编译单元 
@@ -249,13 +247,11 @@ namespace MyAddins
 			ICodeGenerator codeGen = null; 
 			if(cpe == CodeProviderEnum.CSharp) 
 			{ 
-				CSharpCodeProvider csProvider = new CSharpCodeProvider(); 
-				codeGen = csProvider.CreateGenerator(); 
+				codeGen = new CSharpCodeProvider().CreateGenerator(); 
 			} 
 			else if(cpe == CodeProviderEnum.VB) 
 			{ 
-				VBCodeProvider vbProvider = new VBCodeProvider(); 
-				codeGen = vbProvider.CreateGenerator(); 
+				codeGen = new VBCodeProvider().CreateGenerator(); 
 			} 
           
 			//建立编译单元 
@@ -287,7 +283,7 @@ namespace MyAddins
 			
 			//生成构造函数 
 			CodeConstructor constr=new CodeConstructor(); 
-			constr.Name=className + "Action"; 
+			constr.Name=classActionName; 
 			constr.ReturnType=null; 
 			constr.Attributes=MemberAttributes.Private; 
 			classType.Members.Add(constr);
@@ -353,10 +349,7 @@ namespace MyAddins
 				memberDelByKey.ReturnType=null;			
 				memberDelByKey.Statements.Add( 
 					new CodeVariableDeclarationStatement(className,"obj",new CodeObjectCreateExpression(className,new CodeExpression[]{}))); 
-				// The value assigned here is replaced before it is ever added. Only the per-key
-				// assignments and the Delete call are emitted.
-				CodeExpression exp =new CodeExpression();
-				exp = new CodeSnippetExpression(className + " obj=new " + className + "()");
+				CodeExpression exp;
 				for (int ii=0;ii<table.Columns.Count;ii++)
 				{ 
 					if (table.Columns[ii].ExtendedProperties["Key"]!=null)
@@ -383,7 +376,7 @@ namespace MyAddins
 				memberGetByKey.Attributes=MemberAttributes.Public | MemberAttributes.Static ; 
 				memberGetByKey.ReturnType=new CodeTypeReference(className);			
 				memberGetByKey.Statements.Add(new CodeVariableDeclarationStatement(className,"obj",new CodeObjectCreateExpression(className,new CodeExpression[]{}))); 
-				CodeExpression exp =new CodeExpression(); 
+				CodeExpression exp;
 				for (int ii=0;ii<table.Columns.Count;ii++)
 				{ 
 					if (table.Columns[ii].ExtendedProperties["Key"]!=null)
@@ -419,8 +412,7 @@ namespace MyAddins
 				memberGetByKey.Statements.Add(new CodeVariableDeclarationStatement("RetrieveCriteria",
 					"rc",new CodeObjectCreateExpression("RetrieveCriteria",new CodeTypeOfExpression(className)))); 
 				
-				CodeMethodReturnStatement m = new CodeMethodReturnStatement(new CodeSnippetExpression("rc.AsEntityContainer()"));
-				memberGetByKey.Statements.Add(m);
+				memberGetByKey.Statements.Add(new CodeMethodReturnStatement(new CodeSnippetExpression("rc.AsEntityContainer()")));
 
 				classType.Members.Add(memberGetByKey);
 				

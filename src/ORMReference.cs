@@ -22,9 +22,7 @@ namespace MyAddins
 		{
 			// Expects the library DLL to sit beside the add-in assembly. The path returned by
 			// GetAssemblyPath must end with a separator for this concatenation to work.
-			string filepath=Setting.GetAssemblyPath();
-			filepath+="PersistenceLayer.dll";
-			return filepath;
+			return Setting.GetAssemblyPath()+"PersistenceLayer.dll";
 		
 		}
 

@@ -43,7 +43,7 @@ namespace MyAddins
 		public string getWriteCode(DataSet dataSet)
 		{
 			this.dataSet = dataSet;
-			string spCode = string.Empty;
+			string spCode;
 			this.WriteCode(true, out spCode);
 
 			return spCode;
@@ -51,7 +51,7 @@ namespace MyAddins
 
 		public void WriteCode()
 		{
-			string spCode = string.Empty;
+			string spCode;
 			this.WriteCode(false, out spCode);
 		}
 	

@@ -260,8 +260,7 @@ namespace MyAddins
 			string projectPath = Setting.GetFileDirPath(project.FullName);
 			#region  生成该项目的的配置环境信息到项目所在目录,以便"配置信息"对话框的调用
 			//获取程序运行目录
-			string path = System.Reflection.Assembly.GetExecutingAssembly().Location;
-			string configPath = Setting.GetFileDirPath(path);
+			string configPath = Setting.GetAssemblyPath();
 
 			//读取XML文件
 			System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
@@ -691,9 +690,7 @@ namespace MyAddins
 		public static string GetAssemblyPath()
 		{
 			//获取程序运行目录
-			string path = System.Reflection.Assembly.GetExecutingAssembly().Location;
-			string assemblyDir = Setting.GetFileDirPath(path);
-			return assemblyDir;
+			return Setting.GetFileDirPath(System.Reflection.Assembly.GetExecutingAssembly().Location);
 		}
 	}
 }

@@ -237,10 +237,9 @@ namespace MyAddins
 			writer.WriteAttributeString("path","ClassMap.xml");
 			writer.WriteEndElement();
 
-			string sFolder=this.dbXmlFile;
 			// The class map is written beside the database file: the folder keeps its last
 			// separator, "\\" or "/", and a plain file name has none.
-			sFolder=sFolder.Substring(0,sFolder.LastIndexOfAny(new char[]{'\\','/'})+1);
+			string sFolder=this.dbXmlFile.Substring(0,this.dbXmlFile.LastIndexOfAny(new char[]{'\\','/'})+1);
 			this.WriteClassMapFile(sFolder+"ClassMap.xml");
 
 				
