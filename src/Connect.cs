@@ -144,10 +144,10 @@ namespace MyAddins
                 {
                     this.addinsstate = AddinsState.close;
                     //delete code cmd
-                    Command oldstartcmd = applicationObject.Commands.Item("MyAddins.Connect.MyCodeTool", -1);
-                    if (oldstartcmd != null)
+                    Command cmdCodeTool = applicationObject.Commands.Item("MyAddins.Connect.MyCodeTool", -1);
+                    if (cmdCodeTool != null)
                     {
-                        oldstartcmd.Delete();
+                        cmdCodeTool.Delete();
                     }
 
                     //delete setup
@@ -164,10 +164,10 @@ namespace MyAddins
                     }
 
                     //delete menu
-                    Microsoft.Office.Core.CommandBar newCodeClip = ((Microsoft.Office.Core._CommandBars)applicationObject.CommandBars)["代码工具(&C)"];
-                    if (newCodeClip != null)
+                    Microsoft.Office.Core.CommandBar codeToolBar = ((Microsoft.Office.Core._CommandBars)applicationObject.CommandBars)["代码工具(&C)"];
+                    if (codeToolBar != null)
                     {
-                        applicationObject.Commands.RemoveCommandBar(newCodeClip);
+                        applicationObject.Commands.RemoveCommandBar(codeToolBar);
                     }
 
                 }

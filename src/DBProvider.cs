@@ -171,8 +171,8 @@ namespace MyAddins
             }
 
             // Create DataProvider class
-            string tableName = "DataProvider";
-            CodeTypeDeclaration oClass = new CodeTypeDeclaration(tableName);
+            string className = "DataProvider";
+            CodeTypeDeclaration oClass = new CodeTypeDeclaration(className);
             oClass.IsClass = true;
             oClass.TypeAttributes = TypeAttributes.Abstract | TypeAttributes.Public;
             oClass.Comments.Add(new CodeCommentStatement("<summary>数据抽象类,包括数据抽象方法与数据转换方法</summary>", true));
@@ -257,20 +257,20 @@ namespace MyAddins
                     {
                         // Delete(obj) and the key-based Delete share one name and differ only by
                         // parameters.
-                        CodeMemberMethod cmmUpdate = new CodeMemberMethod();
-                        cmmUpdate.Comments.Add(new CodeCommentStatement("<summary>删除" + dtbl.ExtendedProperties["ClassName"].ToString() + "实体的抽象方法</summary>", true));
-                        cmmUpdate.Name = "Delete" + dtbl.ExtendedProperties["ClassName"].ToString();
-                        cmmUpdate.ReturnType = null;
-                        cmmUpdate.Attributes = MemberAttributes.Public | MemberAttributes.Abstract;
+                        CodeMemberMethod cmmDelete = new CodeMemberMethod();
+                        cmmDelete.Comments.Add(new CodeCommentStatement("<summary>删除" + dtbl.ExtendedProperties["ClassName"].ToString() + "实体的抽象方法</summary>", true));
+                        cmmDelete.Name = "Delete" + dtbl.ExtendedProperties["ClassName"].ToString();
+                        cmmDelete.ReturnType = null;
+                        cmmDelete.Attributes = MemberAttributes.Public | MemberAttributes.Abstract;
 
-                        cmmUpdate.Parameters.AddRange(new CodeParameterDeclarationExpression[]
+                        cmmDelete.Parameters.AddRange(new CodeParameterDeclarationExpression[]
 												 { 
 													 new CodeParameterDeclarationExpression(dtbl.ExtendedProperties["ClassName"].ToString(),"obj") 
 												 }
                             );
 
 
-                        oClass.Members.Add(cmmUpdate);
+                        oClass.Members.Add(cmmDelete);
                     }
 
                     // DeleteRecord, which Delete(obj) calls as well
@@ -353,13 +353,13 @@ namespace MyAddins
                 {
                     // These static mapping methods are emitted on the abstract class, so the
                     // SqlDataProvider methods can call them unqualified through inheritance.
-                    CodeMemberMethod ogate = new CodeMemberMethod();
+                    CodeMemberMethod cmmPopulate = new CodeMemberMethod();
                     {
-                        ogate.Comments.Add(new CodeCommentStatement("<summary>" + dtbl.ExtendedProperties["ClassName"].ToString() + " O/R 转换</summary>", true));
-                        ogate.Name = "Populate" + dtbl.ExtendedProperties["ClassName"].ToString() + "FromIDataReader";
-                        ogate.ReturnType = new CodeTypeReference(dtbl.ExtendedProperties["ClassName"].ToString());
-                        ogate.Attributes = MemberAttributes.Public | MemberAttributes.Static;
-                        ogate.Parameters.AddRange(new CodeParameterDeclarationExpression[] { new CodeParameterDeclarationExpression("IDataReader", "dr") });
+                        cmmPopulate.Comments.Add(new CodeCommentStatement("<summary>" + dtbl.ExtendedProperties["ClassName"].ToString() + " O/R 转换</summary>", true));
+                        cmmPopulate.Name = "Populate" + dtbl.ExtendedProperties["ClassName"].ToString() + "FromIDataReader";
+                        cmmPopulate.ReturnType = new CodeTypeReference(dtbl.ExtendedProperties["ClassName"].ToString());
+                        cmmPopulate.Attributes = MemberAttributes.Public | MemberAttributes.Static;
+                        cmmPopulate.Parameters.AddRange(new CodeParameterDeclarationExpression[] { new CodeParameterDeclarationExpression("IDataReader", "dr") });
 
                         CodeStatement cs = new CodeVariableDeclarationStatement
                             (
@@ -367,7 +367,7 @@ namespace MyAddins
                             "tempObject",
                             new CodeObjectCreateExpression(dtbl.ExtendedProperties["ClassName"].ToString())
                             );
-                        ogate.Statements.Add(cs);
+                        cmmPopulate.Statements.Add(cs);
                         foreach (DataColumn col in dtbl.Columns)
                         {
                             // The Caption is used three times: as the entity property name, as the
@@ -402,11 +402,11 @@ namespace MyAddins
                                     CodeBinaryOperatorType.ValueEquality,
                                     new CodePrimitiveExpression(false)), cs);
                             }
-                            ogate.Statements.Add(cs);
+                            cmmPopulate.Statements.Add(cs);
                         }
-                        ogate.Statements.Add(new CodeMethodReturnStatement(new CodeVariableReferenceExpression("tempObject")));
+                        cmmPopulate.Statements.Add(new CodeMethodReturnStatement(new CodeVariableReferenceExpression("tempObject")));
                     }
-                    oClass.Members.Add(ogate);
+                    oClass.Members.Add(cmmPopulate);
                 }
             }
 
@@ -457,8 +457,8 @@ namespace MyAddins
             }
 
             // Create SqlDataProvider Class
-            string tableName = "SqlDataProvider";
-            CodeTypeDeclaration oClass = new CodeTypeDeclaration(tableName);
+            string className = "SqlDataProvider";
+            CodeTypeDeclaration oClass = new CodeTypeDeclaration(className);
             oClass.IsClass = true;
             // The class derives from the generated DataProvider and overrides its abstract methods
             // one for one. It must be generated with the same BAction flags, or the overrides will
@@ -481,7 +481,7 @@ namespace MyAddins
 
             // Contruct
             CodeConstructor constructor = new CodeConstructor();
-            constructor.Name = tableName;
+            constructor.Name = className;
             constructor.ReturnType = null;
             constructor.Attributes = MemberAttributes.Public;
             constructor.Parameters.Add(new CodeParameterDeclarationExpression(new CodeTypeReference(typeof(string)), "connectionString"));

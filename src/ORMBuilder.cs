@@ -400,34 +400,34 @@ namespace MyAddins
 			//获取所有实体
 			if(setting.BAction[5])
 			{
-				CodeMemberMethod memberGetByKey =new CodeMemberMethod();
-				CodeCommentStatement commentGetbyKey = new CodeCommentStatement("<summary>获取所有实体(EntityContainer)</summary>",true);
-				memberGetByKey.Comments.Add(commentGetbyKey);
-				memberGetByKey.Name="Get"+ className +"AsArray"; 
-				memberGetByKey.Attributes=MemberAttributes.Public | MemberAttributes.Static ; 
+				CodeMemberMethod memberGetAsArray =new CodeMemberMethod();
+				CodeCommentStatement commentGetAsArray = new CodeCommentStatement("<summary>获取所有实体(EntityContainer)</summary>",true);
+				memberGetAsArray.Comments.Add(commentGetAsArray);
+				memberGetAsArray.Name="Get"+ className +"AsArray"; 
+				memberGetAsArray.Attributes=MemberAttributes.Public | MemberAttributes.Static ; 
 				// EntityContainer, RetrieveCriteria and DataTable appear by short name only. The
 				// generated file relies on usingNameSpaces to import their namespaces, including
 				// System.Data.
-				memberGetByKey.ReturnType=new CodeTypeReference("EntityContainer");
-				memberGetByKey.Statements.Add(new CodeVariableDeclarationStatement("RetrieveCriteria",
+				memberGetAsArray.ReturnType=new CodeTypeReference("EntityContainer");
+				memberGetAsArray.Statements.Add(new CodeVariableDeclarationStatement("RetrieveCriteria",
 					"rc",new CodeObjectCreateExpression("RetrieveCriteria",new CodeTypeOfExpression(className)))); 
 				
-				memberGetByKey.Statements.Add(new CodeMethodReturnStatement(new CodeSnippetExpression("rc.AsEntityContainer()")));
+				memberGetAsArray.Statements.Add(new CodeMethodReturnStatement(new CodeSnippetExpression("rc.AsEntityContainer()")));
 
-				classType.Members.Add(memberGetByKey);
+				classType.Members.Add(memberGetAsArray);
 				
 				
-				CodeMemberMethod memberGetByKey2 =new CodeMemberMethod();
-				CodeCommentStatement commentGetbyKey2 = new CodeCommentStatement("<summary>获取所有实体(DataTable)</summary>",true);
-				memberGetByKey2.Comments.Add(commentGetbyKey2);
-				memberGetByKey2.Name="Get"+ className +"AsTable"; 
-				memberGetByKey2.Attributes=MemberAttributes.Public | MemberAttributes.Static ; 
-				memberGetByKey2.ReturnType=new CodeTypeReference("DataTable"); 
-				memberGetByKey2.Statements.Add(new CodeVariableDeclarationStatement("RetrieveCriteria",
+				CodeMemberMethod memberGetAsTable =new CodeMemberMethod();
+				CodeCommentStatement commentGetAsTable = new CodeCommentStatement("<summary>获取所有实体(DataTable)</summary>",true);
+				memberGetAsTable.Comments.Add(commentGetAsTable);
+				memberGetAsTable.Name="Get"+ className +"AsTable"; 
+				memberGetAsTable.Attributes=MemberAttributes.Public | MemberAttributes.Static ; 
+				memberGetAsTable.ReturnType=new CodeTypeReference("DataTable"); 
+				memberGetAsTable.Statements.Add(new CodeVariableDeclarationStatement("RetrieveCriteria",
 					"rc",new CodeObjectCreateExpression("RetrieveCriteria",new CodeTypeOfExpression(className)))); 
-				memberGetByKey2.Statements.Add(new CodeMethodReturnStatement(new CodeSnippetExpression("rc.AsDataTable()"))); 
+				memberGetAsTable.Statements.Add(new CodeMethodReturnStatement(new CodeSnippetExpression("rc.AsDataTable()"))); 
 
-				classType.Members.Add(memberGetByKey2);
+				classType.Members.Add(memberGetAsTable);
 
 			}
 

@@ -55,13 +55,13 @@ namespace MyAddins
 			{
 				// This is the same list object as the field, not a copy, so the Add calls below
 				// change the stored list and every caller sees them.
-				System.Collections.ArrayList returlNameSpace = usingNameSpaces;
+				System.Collections.ArrayList nameSpaces = usingNameSpaces;
 				if (Struct == "ORM 架构")
 				{
 					bool flag = true;
 					// The search keeps the list free of duplicates, so repeated reads add the
 					// namespace only once.
-					foreach (string item in returlNameSpace)
+					foreach (string item in nameSpaces)
 					{
 						if (item == "PersistenceLayer")
 						{
@@ -70,14 +70,14 @@ namespace MyAddins
 					}
 					if (flag)
 					{
-						returlNameSpace.Add("PersistenceLayer");
+						nameSpaces.Add("PersistenceLayer");
 					}
 				}
 				else if (Struct == "三层架构")
 				{
 
 					bool flag = true;
-					foreach (string item in returlNameSpace)
+					foreach (string item in nameSpaces)
 					{
 						if (item == "System.Data.SqlClient")
 						{
@@ -87,10 +87,10 @@ namespace MyAddins
 					}
 					if (flag)
 					{
-						returlNameSpace.Add("System.Data.SqlClient");
+						nameSpaces.Add("System.Data.SqlClient");
 					}
 				}
-				return returlNameSpace;
+				return nameSpaces;
 			}
 			set { usingNameSpaces = value; }
 		}
@@ -388,8 +388,8 @@ namespace MyAddins
 		/// 注意：Sql Server中的timstamp，uniqueidentifier类型的MaxLength上限为8   Sql Server中的text，image类型的上限均为16
 		/// </summary>
 		/// <param name="column">DataColumn对象</param>
-		/// <param name="peer">是否采用类型 true表示SQlDBType类 false表示SqlDbType枚举 如果为false 需要写SqlDbType.</param>
-		public static string GetSqlDbType(System.Data.DataColumn column, bool peer)
+		/// <param name="asSqlDbType">是否采用类型 true表示SQlDBType类 false表示SqlDbType枚举 如果为false 需要写SqlDbType.</param>
+		public static string GetSqlDbType(System.Data.DataColumn column, bool asSqlDbType)
 		{
 			Hashtable hashtable = new Hashtable(26);
 			hashtable.Add("System.Boolean", 0);
@@ -414,14 +414,14 @@ namespace MyAddins
 					// returned.
 					if (column.MaxLength != -1)
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Bit," + column.MaxLength;
 						else
 							return "Bit(" + column.MaxLength + ")";
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Bit";
 						else
 							return "Bit";
@@ -429,14 +429,14 @@ namespace MyAddins
 				case 1:
 					if (column.MaxLength != -1)
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Binary," + column.MaxLength;
 						else
 							return "Binary(" + column.MaxLength + ")";
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Binary";
 						else
 							return "Binary";
@@ -444,14 +444,14 @@ namespace MyAddins
 				case 2:
 					if (column.MaxLength != -1)
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.TinyInt," + column.MaxLength;
 						else
 							return "TinyInt(" + column.MaxLength + ")";
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.TinyInt";
 						else
 							return "TinyInt";
@@ -459,14 +459,14 @@ namespace MyAddins
 				case 3:
 					if (column.MaxLength != -1)
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.DateTime," + column.MaxLength;
 						else
 							return "DateTime(" + column.MaxLength + ")";
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.DateTime";
 						else
 							return "DateTime";
@@ -474,14 +474,14 @@ namespace MyAddins
 				case 4:
 					if (column.MaxLength != -1)
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Decimal," + column.MaxLength;
 						else
 							return "Decimal(" + column.MaxLength + ")";
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Decimal";
 						else
 							return "Decimal";
@@ -489,14 +489,14 @@ namespace MyAddins
 				case 5:
 					if (column.MaxLength != -1)
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Float," + column.MaxLength;
 						else
 							return "Float(" + column.MaxLength + ")";
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Float";
 						else
 							return "Float";
@@ -504,14 +504,14 @@ namespace MyAddins
 				case 6:
 					if (column.MaxLength != -1)
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.UniqueIdentifier," + column.MaxLength;
 						else
 							return "UniqueIdentifier(" + column.MaxLength + ")";
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.UniqueIdentifier";
 						else
 							return "UniqueIdentifier";
@@ -519,14 +519,14 @@ namespace MyAddins
 				case 7:
 					if (column.MaxLength != -1)
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.SmallInt," + column.MaxLength;
 						else
 							return "SmallInt(" + column.MaxLength + ")";
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.SmallInt";
 						else
 							return "SmallInt";
@@ -534,14 +534,14 @@ namespace MyAddins
 				case 8:
 					if (column.MaxLength != -1)
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Int," + column.MaxLength;
 						else
 							return "Int(" + column.MaxLength + ")";
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Int";
 						else
 							return "Int";
@@ -549,14 +549,14 @@ namespace MyAddins
 				case 9:
 					if (column.MaxLength != -1)
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.BigInt," + column.MaxLength;
 						else
 							return "BigInt(" + column.MaxLength + ")";
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.BigInt";
 						else
 							return "BigInt";
@@ -564,14 +564,14 @@ namespace MyAddins
 				case 10:
 					if (column.MaxLength != -1)
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Variant," + column.MaxLength;
 						else
 							return "Variant(" + column.MaxLength + ")";
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Variant";
 						else
 							return "Variant";
@@ -579,14 +579,14 @@ namespace MyAddins
 				case 11:
 					if (column.MaxLength != -1)
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Real," + column.MaxLength;
 						else
 							return "Real(" + column.MaxLength + ")";
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.Real";
 						else
 							return "Real";
@@ -598,14 +598,14 @@ namespace MyAddins
 						// example: MaxLength 4000 gives "NText", 50 gives "NVarChar(50)".
 						if (column.MaxLength > 2000)
 						{
-							if (peer)
+							if (asSqlDbType)
 								return "SqlDbType.NText";
 							else
 								return "NText";
 						}
 						else
 						{
-							if (peer)
+							if (asSqlDbType)
 								return "SqlDbType.NVarChar," + column.MaxLength;
 							else
 								return "NVarChar(" + column.MaxLength + ")";
@@ -613,7 +613,7 @@ namespace MyAddins
 					}
 					else
 					{
-						if (peer)
+						if (asSqlDbType)
 							return "SqlDbType.NVarChar";
 						else
 							return "NVarChar";
@@ -629,16 +629,16 @@ namespace MyAddins
 		public static bool GetIsShowWelcome()
 		{
 			//判断注册表中是否存在
-			Microsoft.Win32.RegistryKey hkml = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\MyCodeTools");
+			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\MyCodeTools");
 			// Without the key the welcome screen is off.
-			if (hkml == null)
+			if (key == null)
 			{
 				return false;
 			}
-			if (hkml.GetValue("ShowWelcomeForm") != null)
+			if (key.GetValue("ShowWelcomeForm") != null)
 			{
-				string IsShow = hkml.GetValue("ShowWelcomeForm").ToString();
-				hkml.Close();
+				string IsShow = key.GetValue("ShowWelcomeForm").ToString();
+				key.Close();
 				// Any stored value except "0" counts as showing the screen.
 				if (IsShow != "0")
 				{
@@ -651,7 +651,7 @@ namespace MyAddins
 			}
 			else
 			{
-				hkml.Close();
+				key.Close();
 				return false;
 			}
 		}
@@ -663,23 +663,23 @@ namespace MyAddins
 		public static void SetIsShowWelcome(bool isShow)
 		{
 			//判断注册表中是否存在
-			Microsoft.Win32.RegistryKey hkml = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\MyCodeTools", true);
+			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\MyCodeTools", true);
 			// Only an existing ShowWelcomeForm value is changed; the key and the value are never
 			// created here.
-			if (hkml != null && hkml.GetValue("ShowWelcomeForm") != null)
+			if (key != null && key.GetValue("ShowWelcomeForm") != null)
 			{
 				if (isShow)
 				{
-					hkml.SetValue("ShowWelcomeForm", "1");
+					key.SetValue("ShowWelcomeForm", "1");
 				}
 				else
 				{
-					hkml.SetValue("ShowWelcomeForm", "0");
+					key.SetValue("ShowWelcomeForm", "0");
 				}
 			}
-			if (hkml != null)
+			if (key != null)
 			{
-				hkml.Close();
+				key.Close();
 			}
 		}
 

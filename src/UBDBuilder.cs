@@ -300,13 +300,13 @@ namespace MyAddins
             #region methods
             if (this.setting.BAction[0] == true)
             {
-                CodeMemberMethod cmm6 = new CodeMemberMethod();
-                cmm6.Comments.Add(new CodeCommentStatement("<summary>保存实体方法</summary>", true));
+                CodeMemberMethod cmmSave = new CodeMemberMethod();
+                cmmSave.Comments.Add(new CodeCommentStatement("<summary>保存实体方法</summary>", true));
 
-                cmm6.Name = "Save" + className;
-                cmm6.ReturnType = null;
-                cmm6.Attributes = MemberAttributes.Public | MemberAttributes.Static;
-                cmm6.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
+                cmmSave.Name = "Save" + className;
+                cmmSave.ReturnType = null;
+                cmmSave.Attributes = MemberAttributes.Public | MemberAttributes.Static;
+                cmmSave.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
 														new CodeParameterDeclarationExpression(className,"obj")
 													 });
 
@@ -314,50 +314,50 @@ namespace MyAddins
                 // verbatim as the call target, so the generated code relies on a DataProvider type
                 // with a static Instance method.
                 CodeMethodInvokeExpression cmi = new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("DataProvider.Instance()"), "Save" + className, new CodeExpression[] { new CodeVariableReferenceExpression( "obj") });
-                cmm6.Statements.Add(cmi);
-                ctd.Members.Add(cmm6);
+                cmmSave.Statements.Add(cmi);
+                ctd.Members.Add(cmmSave);
             }
             if (this.setting.BAction[1] == true)
             {
-                CodeMemberMethod cmm2 = new CodeMemberMethod();
-                cmm2.Comments.Add(new CodeCommentStatement("<summary>编辑实体方法</summary>", true));
+                CodeMemberMethod cmmUpdate = new CodeMemberMethod();
+                cmmUpdate.Comments.Add(new CodeCommentStatement("<summary>编辑实体方法</summary>", true));
 
-                cmm2.Name = "Update" + className;
-                cmm2.ReturnType = null;
-                cmm2.Attributes = MemberAttributes.Public | MemberAttributes.Static;
-                cmm2.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
+                cmmUpdate.Name = "Update" + className;
+                cmmUpdate.ReturnType = null;
+                cmmUpdate.Attributes = MemberAttributes.Public | MemberAttributes.Static;
+                cmmUpdate.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
 														new CodeParameterDeclarationExpression(className,"obj")
 													 });
                 CodeMethodInvokeExpression cmi = new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("DataProvider.Instance()"), "Update" + className, new CodeExpression[] { new CodeVariableReferenceExpression("obj") });
-                cmm2.Statements.Add(cmi);
-                ctd.Members.Add(cmm2);
+                cmmUpdate.Statements.Add(cmi);
+                ctd.Members.Add(cmmUpdate);
             }
             if (this.setting.BAction[2] == true)
             {
-                CodeMemberMethod cmm4 = new CodeMemberMethod();
-                cmm4.Comments.Add(new CodeCommentStatement("<summary>删除实体方法</summary>", true));
+                CodeMemberMethod cmmDelete = new CodeMemberMethod();
+                cmmDelete.Comments.Add(new CodeCommentStatement("<summary>删除实体方法</summary>", true));
 
-                cmm4.Name = "Delete" + className;
-                cmm4.ReturnType = null;
-                cmm4.Attributes = MemberAttributes.Public | MemberAttributes.Static;
-                cmm4.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
+                cmmDelete.Name = "Delete" + className;
+                cmmDelete.ReturnType = null;
+                cmmDelete.Attributes = MemberAttributes.Public | MemberAttributes.Static;
+                cmmDelete.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
 														new CodeParameterDeclarationExpression(className,"obj")
 													 });
                 CodeMethodInvokeExpression cmi = new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("DataProvider.Instance()"), "Delete" + className, new CodeExpression[] { new CodeVariableReferenceExpression("obj") });
-                cmm4.Statements.Add(cmi);
-                ctd.Members.Add(cmm4);
+                cmmDelete.Statements.Add(cmi);
+                ctd.Members.Add(cmmDelete);
             }
             if (this.setting.BAction[3] == true)
             {
-                CodeMemberMethod cmm5 = new CodeMemberMethod();
-                cmm5.Comments.Add(new CodeCommentStatement("<summary>通过主键删除一个实体</summary>", true));
+                CodeMemberMethod cmmDeleteByKey = new CodeMemberMethod();
+                cmmDeleteByKey.Comments.Add(new CodeCommentStatement("<summary>通过主键删除一个实体</summary>", true));
 
                 // This has the same name as the Delete method above but takes the key columns
                 // instead of the entity, so both can coexist as overloads only when their
                 // parameter lists differ.
-                cmm5.Name = "Delete" + className;
-                cmm5.ReturnType = null;
-                cmm5.Attributes = MemberAttributes.Public | MemberAttributes.Static;
+                cmmDeleteByKey.Name = "Delete" + className;
+                cmmDeleteByKey.ReturnType = null;
+                cmmDeleteByKey.Attributes = MemberAttributes.Public | MemberAttributes.Static;
                 // Key columns are those with a non-null "Key" extended property. Each one adds a
                 // parameter and an argument of the one provider call, so a composite key is passed
                 // whole.
@@ -366,22 +366,22 @@ namespace MyAddins
                 {
                     if (dc.ExtendedProperties["Key"] != null)
                     {
-                        cmm5.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
+                        cmmDeleteByKey.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
 														new CodeParameterDeclarationExpression(dc.DataType,dc.Caption)
 													 });
                         cmi.Parameters.Add(new CodeVariableReferenceExpression(dc.Caption));
                     }
                 }
-                cmm5.Statements.Add(cmi);
-                ctd.Members.Add(cmm5);
+                cmmDeleteByKey.Statements.Add(cmi);
+                ctd.Members.Add(cmmDeleteByKey);
             }
             if (this.setting.BAction[4] == true)
             {
-                CodeMemberMethod cmm4 = new CodeMemberMethod();
-                cmm4.Comments.Add(new CodeCommentStatement("<summary>通过主键获取一个实体</summary>", true));
-                cmm4.Name = "Get" + className;
-                cmm4.ReturnType = new CodeTypeReference(className);
-                cmm4.Attributes = MemberAttributes.Public | MemberAttributes.Static;
+                CodeMemberMethod cmmGet = new CodeMemberMethod();
+                cmmGet.Comments.Add(new CodeCommentStatement("<summary>通过主键获取一个实体</summary>", true));
+                cmmGet.Name = "Get" + className;
+                cmmGet.ReturnType = new CodeTypeReference(className);
+                cmmGet.Attributes = MemberAttributes.Public | MemberAttributes.Static;
                 // One return statement passes every key column to the provider, so a composite key
                 // is passed whole and a table with no key column still returns.
                 CodeMethodInvokeExpression cmi = new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("DataProvider.Instance()"), "Get" + className);
@@ -389,38 +389,38 @@ namespace MyAddins
                 {
                     if (dc.ExtendedProperties["Key"] != null)
                     {
-                        cmm4.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
+                        cmmGet.Parameters.AddRange(new CodeParameterDeclarationExpression[]{
 														new CodeParameterDeclarationExpression(dc.DataType,dc.Caption)
 													 });
                         cmi.Parameters.Add(new CodeVariableReferenceExpression(dc.Caption));
                     }
                 }
-                cmm4.Statements.Add(new CodeMethodReturnStatement(cmi));
-                ctd.Members.Add(cmm4);
+                cmmGet.Statements.Add(new CodeMethodReturnStatement(cmi));
+                ctd.Members.Add(cmmGet);
             }
             if (this.setting.BAction[5] == true)
             {
-                CodeMemberMethod cmm4 = new CodeMemberMethod();
-                cmm4.Comments.Add(new CodeCommentStatement("<summary>获取所有实体(ArrayList)</summary>", true));
-                cmm4.Name = "Get" + className + "AsArray";
-                cmm4.ReturnType = new CodeTypeReference("ArrayList");
-                cmm4.Attributes = MemberAttributes.Public | MemberAttributes.Static;
+                CodeMemberMethod cmmGetRecordsList = new CodeMemberMethod();
+                cmmGetRecordsList.Comments.Add(new CodeCommentStatement("<summary>获取所有实体(ArrayList)</summary>", true));
+                cmmGetRecordsList.Name = "Get" + className + "AsArray";
+                cmmGetRecordsList.ReturnType = new CodeTypeReference("ArrayList");
+                cmmGetRecordsList.Attributes = MemberAttributes.Public | MemberAttributes.Static;
                 CodeMethodInvokeExpression cmi = new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("DataProvider.Instance()"), "Get" + className + "AsArray", new CodeExpression[] { });
-                cmm4.Statements.Add(new CodeMethodReturnStatement(cmi));
-                ctd.Members.Add(cmm4);
+                cmmGetRecordsList.Statements.Add(new CodeMethodReturnStatement(cmi));
+                ctd.Members.Add(cmmGetRecordsList);
             }
             // BAction[5] controls both the ArrayList and the DataTable getters, so they are always
             // generated together.
             if (this.setting.BAction[5] == true)
             {
-                CodeMemberMethod cmm4 = new CodeMemberMethod();
-                cmm4.Comments.Add(new CodeCommentStatement("<summary>获取所有实体(DataTable)</summary>", true));
-                cmm4.Name = "Get" + className + "AsTable";
-                cmm4.ReturnType = new CodeTypeReference("DataTable");
-                cmm4.Attributes = MemberAttributes.Public | MemberAttributes.Static;
+                CodeMemberMethod cmmGetRecordsTable = new CodeMemberMethod();
+                cmmGetRecordsTable.Comments.Add(new CodeCommentStatement("<summary>获取所有实体(DataTable)</summary>", true));
+                cmmGetRecordsTable.Name = "Get" + className + "AsTable";
+                cmmGetRecordsTable.ReturnType = new CodeTypeReference("DataTable");
+                cmmGetRecordsTable.Attributes = MemberAttributes.Public | MemberAttributes.Static;
                 CodeMethodInvokeExpression cmi = new CodeMethodInvokeExpression(new CodeVariableReferenceExpression("DataProvider.Instance()"), "Get" + className + "AsTable", new CodeExpression[] { });
-                cmm4.Statements.Add(new CodeMethodReturnStatement(cmi));
-                ctd.Members.Add(cmm4);
+                cmmGetRecordsTable.Statements.Add(new CodeMethodReturnStatement(cmi));
+                ctd.Members.Add(cmmGetRecordsTable);
             }
 
             #endregion

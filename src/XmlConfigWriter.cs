@@ -177,8 +177,8 @@ namespace MyAddins
 				// ';' leaves an odd final empty entry, and the loop drops it.
 				string[] ss=this.setting.DBSrc.Replace("\r\n","").Split(delimiters);
 				System.Collections.Hashtable ht=new Hashtable();
-				int one=ss.Length%2;
-				for(int i=0;i<ss.Length-one;i++)
+				int odd=ss.Length%2;
+				for(int i=0;i<ss.Length-odd;i++)
 				{
 					// The ++i consumes the value, so each pass reads one pair. A repeated key
 					// makes Hashtable.Add throw, and the finally block still closes the file.
