@@ -391,25 +391,10 @@ namespace MyAddins
 		/// <param name="asSqlDbType">是否采用类型 true表示SQlDBType类 false表示SqlDbType枚举 如果为false 需要写SqlDbType.</param>
 		public static string GetSqlDbType(System.Data.DataColumn column, bool asSqlDbType)
 		{
-			Hashtable hashtable = new Hashtable(26);
-			hashtable.Add("System.Boolean", 0);
-			hashtable.Add("System.Byte[]", 1);
-			hashtable.Add("System.Byte", 2);
-			hashtable.Add("System.DateTime", 3);
-			hashtable.Add("System.Decimal", 4);
-			hashtable.Add("System.Double", 5);
-			hashtable.Add("System.Guid", 6);
-			hashtable.Add("System.Int16", 7);
-			hashtable.Add("System.Int32", 8);
-			hashtable.Add("System.Int64", 9);
-			hashtable.Add("System.Object", 10);
-			hashtable.Add("System.Single", 11);
-			hashtable.Add("System.String", 12);
-			// Types not in the table, such as System.Char or System.TimeSpan, give -1 and fall
-			// through to "**".
-			switch (hashtable[column.DataType.ToString()] as int? ?? -1)
+			// Types not listed, such as System.Char or System.TimeSpan, fall through to "**".
+			switch (column.DataType.ToString())
 			{
-				case 0:
+				case "System.Boolean":
 					// MaxLength is -1 when no length is known; then the bare type name is
 					// returned.
 					if (column.MaxLength != -1)
@@ -426,7 +411,7 @@ namespace MyAddins
 						else
 							return "Bit";
 					}
-				case 1:
+				case "System.Byte[]":
 					if (column.MaxLength != -1)
 					{
 						if (asSqlDbType)
@@ -441,7 +426,7 @@ namespace MyAddins
 						else
 							return "Binary";
 					}
-				case 2:
+				case "System.Byte":
 					if (column.MaxLength != -1)
 					{
 						if (asSqlDbType)
@@ -456,7 +441,7 @@ namespace MyAddins
 						else
 							return "TinyInt";
 					}
-				case 3:
+				case "System.DateTime":
 					if (column.MaxLength != -1)
 					{
 						if (asSqlDbType)
@@ -471,7 +456,7 @@ namespace MyAddins
 						else
 							return "DateTime";
 					}
-				case 4:
+				case "System.Decimal":
 					if (column.MaxLength != -1)
 					{
 						if (asSqlDbType)
@@ -486,7 +471,7 @@ namespace MyAddins
 						else
 							return "Decimal";
 					}
-				case 5:
+				case "System.Double":
 					if (column.MaxLength != -1)
 					{
 						if (asSqlDbType)
@@ -501,7 +486,7 @@ namespace MyAddins
 						else
 							return "Float";
 					}
-				case 6:
+				case "System.Guid":
 					if (column.MaxLength != -1)
 					{
 						if (asSqlDbType)
@@ -516,7 +501,7 @@ namespace MyAddins
 						else
 							return "UniqueIdentifier";
 					}
-				case 7:
+				case "System.Int16":
 					if (column.MaxLength != -1)
 					{
 						if (asSqlDbType)
@@ -531,7 +516,7 @@ namespace MyAddins
 						else
 							return "SmallInt";
 					}
-				case 8:
+				case "System.Int32":
 					if (column.MaxLength != -1)
 					{
 						if (asSqlDbType)
@@ -546,7 +531,7 @@ namespace MyAddins
 						else
 							return "Int";
 					}
-				case 9:
+				case "System.Int64":
 					if (column.MaxLength != -1)
 					{
 						if (asSqlDbType)
@@ -561,7 +546,7 @@ namespace MyAddins
 						else
 							return "BigInt";
 					}
-				case 10:
+				case "System.Object":
 					if (column.MaxLength != -1)
 					{
 						if (asSqlDbType)
@@ -576,7 +561,7 @@ namespace MyAddins
 						else
 							return "Variant";
 					}
-				case 11:
+				case "System.Single":
 					if (column.MaxLength != -1)
 					{
 						if (asSqlDbType)
@@ -591,7 +576,7 @@ namespace MyAddins
 						else
 							return "Real";
 					}
-				case 12:
+				case "System.String":
 					if (column.MaxLength != -1)
 					{
 						// Strings longer than 2000 characters become NText with no length;
