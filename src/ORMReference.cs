@@ -36,7 +36,7 @@ namespace MyAddins
 			VSLangProj.VSProject proj = null;
 
 			// safely cast
-			if((project.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}") || (project.Kind == "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}"))
+			if((project.Kind == VSLangProj.PrjKind.prjKindCSharpProject) || (project.Kind == VSLangProj.PrjKind.prjKindVBProject))
 			{
 				proj = project.Object as VSLangProj.VSProject;
 			}
@@ -71,7 +71,7 @@ namespace MyAddins
 			VSLangProj.VSProject proj = null;
 
 			// safely cast
-			if((project.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}") || (project.Kind == "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}"))
+			if((project.Kind == VSLangProj.PrjKind.prjKindCSharpProject) || (project.Kind == VSLangProj.PrjKind.prjKindVBProject))
 			{
 				proj = project.Object as VSLangProj.VSProject;
 			}

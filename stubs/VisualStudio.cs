@@ -15,9 +15,6 @@ namespace VSHost
 	/// <summary>The main window and the objects the add-in reaches through _DTE.</summary>
 	public class VisualStudio
 	{
-		public const string CSharpKind = "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}";
-		public const string VBKind = "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}";
-
 		public readonly System.Windows.Forms.Form MainWindow = new System.Windows.Forms.Form();
 		public readonly MenuStrip MenuBar = new MenuStrip();
 		public readonly Panel ToolWindowArea = new Panel();
@@ -100,7 +97,7 @@ namespace VSHost
 		/// <summary>"CSharpProjects" or "VBProjects": the project when it is of that language.</summary>
 		public object GetObject(string name)
 		{
-			string kind = name == "CSharpProjects" ? VisualStudio.CSharpKind : name == "VBProjects" ? VisualStudio.VBKind : null;
+			string kind = name == "CSharpProjects" ? VSLangProj.PrjKind.prjKindCSharpProject : name == "VBProjects" ? VSLangProj.PrjKind.prjKindVBProject : null;
 			if (kind == null)
 				throw new ArgumentException("The stand-in Visual Studio has no object " + name);
 			return InteropProxy.For<Projects>(new ProjectsObject(vs.Project.Kind == kind ? new[] { vs.Project.Proxy } : new Project[0]));
@@ -294,7 +291,7 @@ namespace VSHost
 
 		public string FullName { get; }
 
-		public string Kind => Path.GetExtension(FullName).ToLowerInvariant() == ".vbproj" ? VisualStudio.VBKind : VisualStudio.CSharpKind;
+		public string Kind => Path.GetExtension(FullName).ToLowerInvariant() == ".vbproj" ? VSLangProj.PrjKind.prjKindVBProject : VSLangProj.PrjKind.prjKindCSharpProject;
 
 		public Projects Collection => InteropProxy.For<Projects>(new ProjectsObject(new[] { Proxy }));
 
