@@ -6,7 +6,7 @@ using Xunit;
 
 namespace MyAddins.Tests
 {
-	/// <summary>Database on a SQLite file through the OLE DB stand-in (J6).</summary>
+	/// <summary>Database on a SQLite file through the OLE DB stand-in.</summary>
 	public class DatabaseTests
 	{
 		[Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MyAddins.Tests
 {
-	/// <summary>The tool window 代码生成器 as Connect hosts it, on a SQLite database (J7, J8, J10).</summary>
+	/// <summary>The tool window 代码生成器 as Connect hosts it, on a SQLite database.</summary>
 	public class GeneratorWindowTests : IDisposable
 	{
 		private readonly string folder;

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace MyAddins.Tests
 {
-	/// <summary>Connect as the stand-in Visual Studio loads it, J1-J4.</summary>
+	/// <summary>Connect as the stand-in Visual Studio loads, runs and unloads it.</summary>
 	public class HostTests
 	{
 		private static VisualStudio Start()

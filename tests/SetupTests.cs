@@ -7,7 +7,7 @@ using Xunit;
 
 namespace MyAddins.Tests
 {
-	/// <summary>The setup dialog's pages, saving and reading back the settings, the ORM reference (J5).</summary>
+	/// <summary>The setup dialog's pages, saving and reading back the settings, the ORM reference.</summary>
 	public class SetupTests
 	{
 		private static VisualStudio Start(string project)

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace MyAddins.Tests
 {
-	/// <summary>The SQL tool on a SQLite database (J11).</summary>
+	/// <summary>The SQL tool on a SQLite database.</summary>
 	public class SqlToolTests
 	{
 		private static Form.execSql Open(out string dbSrc)
