@@ -43,6 +43,9 @@ namespace MyAddins.Tests
 		[Fact]
 		public void TheWelcomeFormFollowsTheRegistryValue()
 		{
+			// Earlier starts show it too where the value is already "1", as after the README's start.
+			foreach (Form.welCome earlier in Open<Form.welCome>())
+				earlier.Close();
 			try
 			{
 				using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\MyCodeTools"))
